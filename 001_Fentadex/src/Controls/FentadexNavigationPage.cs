@@ -1,0 +1,20 @@
+using Xamarin.Forms;
+
+namespace Fentadex.Controls
+{
+    public class FentadexNavigationPage: NavigationPage
+    {
+        public FentadexNavigationPage()
+        {
+            
+        }
+        public FentadexNavigationPage(Page root): base(root)
+        {
+            // Bar colors are applied only by this constructor. The parameterless constructor keeps
+            // the NavigationPage defaults.
+            BarBackgroundColor = Color.FromHex("#383838");
+            BarTextColor = Color.FromHex("#EDF065");
+        }
+
+    }
+}

@@ -1,0 +1,70 @@
+using Acr.UserDialogs;
+using Prism.Services;
+using Fentadex.Helpers;
+using Fentadex.Models;
+using Fentadex.Services;
+using Xamarin.Forms;
+
+namespace Fentadex.Views
+{
+    public partial class TestViewPage : ContentPageBase
+    {
+        readonly IServiceRepository _serviceManager;
+        readonly IUserDialogs _userDialog;
+        readonly IPageDialogService _alertService;
+
+        Test userPassTest;
+        int userID;
+
+        public TestViewPage ()
+        {
+            InitializeComponent ();
+            _serviceManager = ServiceRepository.Instance;
+            _userDialog = UserDialogs.Instance;
+            _alertService = DependencyService.Get<IPageDialogService>();
+
+            userID = SettingsImplementation.UserID;
+            _userDialog.ShowLoading ("Loading");
+            _serviceManager.GetTestDetail().ContinueWith (task => OnTestRetrieved (task.Result));
+        }
+
+        private void OnTestRetrieved (Test test)
+        {
+            _userDialog.HideLoading ();
+            var passTest = test.GetUserPassTest (userID);
+
+            // userPassTest is set only when the test has an entry for this user; otherwise it
+            // keeps its previous value.
+            if (passTest != null)
+                userPassTest = passTest;
+            else
+                _alertService.DisplayAlertAsync ("Error", "User testPass entry not found", "ok");
+        }
+
+        void Handle_CompleteTest_Tapped (object sender, System.EventArgs e)
+        {
+            _userDialog.ShowLoading ("Please wait");
+            _serviceManager.CompleteUserTest (userPassTest).ContinueWith ((task) => OnCompleteUserTest (task.Result));
+        }
+
+        void OnCompleteUserTest (User user)
+        {
+            // Loading is hidden before either outcome, so the null-user path also clears the
+            // spinner.
+            _userDialog.HideLoading ();
+
+            if (user == null) {
+                DisplayAlert ("Error", "User not found", "ok");
+                return;
+            }
+
+            Helpers.ProfileHelper.TestPassed (user);
+
+            // The alert is not awaited, so going home starts without waiting for it to be
+            // dismissed.
+            DisplayAlert ("Alert", "Continue to answer other user surveys", "ok");
+
+            Gohome ();
+        }
+    }
+}
