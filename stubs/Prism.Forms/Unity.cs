@@ -31,8 +31,14 @@ namespace Prism.Unity
 			var locator = new UnityServiceLocator(Container);
 			ServiceLocator.SetLocatorProvider(() => locator);
 			// Each view model gets an INavigationService that navigates from its own view.
-			ViewModelLocator.ViewModelFactory = (viewModelType, view) => Container.Resolve(viewModelType, null,
-				new DependencyOverride<INavigationService>(new PageNavigationService(name => Container.Resolve<object>(name), view)));
+			ViewModelLocator.ViewModelFactory = (viewModelType, view) =>
+			{
+				foreach (var constructor in viewModelType.GetConstructors())
+					foreach (var parameter in constructor.GetParameters())
+						UnityServiceLocator.RegisterFromDependencyService(Container, parameter.ParameterType);
+				return Container.Resolve(viewModelType, null,
+					new DependencyOverride<INavigationService>(new PageNavigationService(name => Container.Resolve<object>(name), view)));
+			};
 			RegisterTypes();
 			(application ?? Application.Current).MainPage = CreateMainPage();
 		}
@@ -55,7 +61,23 @@ namespace Prism.Unity
 
 		public UnityServiceLocator(IUnityContainer container) { this.container = container; }
 
-		protected override object DoGetInstance(Type serviceType, string key) => container.Resolve(serviceType, key);
+		protected override object DoGetInstance(Type serviceType, string key)
+		{
+			if (key == null)
+				RegisterFromDependencyService(container, serviceType);
+			return container.Resolve(serviceType, key);
+		}
+
+		/// <summary>Platform services come from Xamarin.Forms' DependencyService when the container has none.</summary>
+		internal static void RegisterFromDependencyService(IUnityContainer container, Type serviceType)
+		{
+			if (!serviceType.IsInterface || container.IsRegistered(serviceType) || serviceType == typeof(INavigationService))
+				return;
+			var instance = typeof(DependencyService).GetMethod(nameof(DependencyService.Get)).MakeGenericMethod(serviceType)
+				.Invoke(null, new object[] { DependencyFetchTarget.GlobalInstance });
+			if (instance != null)
+				container.RegisterInstance(serviceType, instance);
+		}
 
 		protected override IEnumerable<object> DoGetAllInstances(Type serviceType) => container.ResolveAll(serviceType);
 	}
