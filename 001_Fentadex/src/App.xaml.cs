@@ -9,8 +9,11 @@ using Fentadex.Services;
 using Fentadex.Services.Accounts;
 using Fentadex.Services.Surveys;
 using Fentadex.ViewModels;
+using Fentadex.ViewModels.ActivationFlow;
 using Fentadex.Views;
 using Fentadex.Services.Application;
+
+[assembly: XamlCompilation(XamlCompilationOptions.Compile)]
 
 namespace Fentadex
 {
@@ -47,7 +50,7 @@ namespace Fentadex
                 return;				
 			}
 
-            if (SignInManager.GetAuthenticationStatus() == SignInState.NotSignedIn)
+            if (SignInManager.GetAuthenticationStatus() == AuthenticationStatus.NotAuthenticated)
             {
                 return;
             }
@@ -128,11 +131,11 @@ namespace Fentadex
                 UserDialogs.Instance.Alert(ex.Message);
             }
 
-            (currentPage as FentadexContentPage)?.FocusNearestInput();
+            (currentPage as ContentPageBase)?.FocusNearestInput();
 
             if (isCurrentPage)
             {
-                await Terms.CheckIfHasAgreedAsync();
+                await AgreeToTermsOfServiceStartupTask.RunAsync(null);
             }
 
             progressDialog.Hide();

@@ -5,11 +5,9 @@ using Prism.Unity;
 using Fentadex.Controls;
 using Fentadex.Services.Accounts;
 using Fentadex.Services.Data;
-using Fentadex.Services.Notifications;
-using Fentadex.Services.Submarine;
 using Fentadex.Services.Users;
 using Xamarin.Forms;
-using Microsoft.Practices.Unity;
+using Unity;
 using Fentadex.Views;
 
 namespace Fentadex
@@ -30,12 +28,12 @@ namespace Fentadex
 			var status = SignInManager.GetAuthenticationStatus();
 			// A URL launch starts activation only when signed out; a signed-in user has the
 			// pending activation data discarded and gets the normal root page.
-			if (ViewModels.ActivationFlowData.Instance.OpenedFromUrl) {
+			if (ViewModels.ActivationFlow.ActivationFlowData.Instance.OpenedFromUrl) {
 				if (status == AuthenticationStatus.NotAuthenticated) {
 					// Wrapped in a navigation page so the activation steps can push onto it.
 					return new FentadexNavigationPage (Container.Resolve<SetPasswordPage> ());
 				} else {
-					ViewModels.ActivationFlowData.Instance.Reset ();
+					ViewModels.ActivationFlow.ActivationFlowData.Instance.Reset ();
 				}
 			}
 			if (status == AuthenticationStatus.NotAuthenticated) {
@@ -65,6 +63,7 @@ namespace Fentadex
 			Container.RegisterTypeForNavigation<SetPasswordPage>();
 			Container.RegisterTypeForNavigation<ActivationFlowStep01Page>();
 			Container.RegisterTypeForNavigation <ActivationFlowStep02Page>();
+			Container.RegisterTypeForNavigation<ActivationFlowStep25Page>();
 			Container.RegisterTypeForNavigation<ViewLikersPage>();
 			// One validator instance shared by every page that resolves it: at least 8 characters
 			// with a digit, a lowercase and an uppercase letter; symbols optional.

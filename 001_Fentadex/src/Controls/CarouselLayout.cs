@@ -154,5 +154,10 @@ namespace Fentadex.Controls
 		}
 
 		public static readonly BindableProperty IsKeyboardShownProperty = BindableProperty.Create (nameof (IsKeyboardShown), typeof(bool), typeof(CarouselLayout), false, BindingMode.OneWay);
+
+		public bool IsKeyboardShown {
+			get { return (bool)GetValue (IsKeyboardShownProperty); }
+			set { SetValue (IsKeyboardShownProperty, value); }
+		}
 	}
 }

@@ -1,6 +1,7 @@
 using System;
 using System.Globalization;
 using Fentadex.Model;
+using Fentadex.Model.News;
 
 namespace Fentadex.Converters
 {

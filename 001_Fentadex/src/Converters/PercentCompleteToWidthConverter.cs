@@ -2,7 +2,7 @@ using System;
 using System.Diagnostics.CodeAnalysis;
 using System.Globalization;
 
-using Microsoft.Practices.ServiceLocation;
+using CommonServiceLocator;
 
 using Fentadex.Services.Application;
 

@@ -28,9 +28,8 @@ namespace Fentadex.Converters
                 return dataFromFuture;
             }
 
-            // Compared through int, so the two enums must match numerically; only Standard posts
-            // name their author.
-            var publisher = ((int)postData.Post.PostType == (int)PostType.Standard) ? postData.Post.PublishingUser.FullName : "an Admin";
+            // Only staff (User) posts name their author.
+            var publisher = ((int)postData.Post.PostType == (int)Model.News.PostType.User) ? postData.Post.PublishingUser.FullName : "an Admin";
             var publishDate = postData.Post.PublishedOn.ToRelativeTime() + " by " + publisher;
             var formattedString = new xForms.FormattedString();
 

@@ -5,7 +5,7 @@ using Fentadex.Model.News;
 using Fentadex.Services;
 using Fentadex.Services.Application;
 using Fentadex.Services.UserImages;
-using Microsoft.Practices.ServiceLocation;
+using CommonServiceLocator;
 using System.Globalization;
 using Xamarin.Forms;
 
@@ -163,7 +163,7 @@ namespace Fentadex.Model
             {
                 LikerUserId = user.Id,
                 Timestamp = DateTimeOffset.Now,
-                Liker = new MinimumUserData(user)
+                Liker = user
             });
             OnPropertyChanged("HasUserLiked");
             OnPropertyChanged("LikeList");

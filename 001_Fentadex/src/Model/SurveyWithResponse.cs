@@ -1,4 +1,3 @@
-using Fentadex.Models.Response;
 
 namespace Fentadex.Model
 {

@@ -5,11 +5,11 @@ namespace Fentadex.Services {
 
 	public static class RootPageService {
 		public static void SetAuthenticatedRootPage() {
-			Application.Current.MainPage = GetAuthenticatedPage();
+			Xamarin.Forms.Application.Current.MainPage = GetAuthenticatedPage();
 		}
 
 		public static void SetUnauthenticatedRootPage() {
-			Application.Current.MainPage = GetUnauthenticatedPage();
+			Xamarin.Forms.Application.Current.MainPage = GetUnauthenticatedPage();
 		}
 
 		public static Page GetAuthenticatedPage() {

@@ -13,7 +13,7 @@ namespace Fentadex.Services
 	{
 		private static readonly object sync = new object();
 
-		private static IDictionary<string, object> Settings => Application.Current.Properties;
+		private static IDictionary<string, object> Settings => Xamarin.Forms.Application.Current.Properties;
 
 		public static void NotifySignOut()
 		{

@@ -5,6 +5,7 @@ using Acr.UserDialogs;
 using Prism.Commands;
 using Prism.Mvvm;
 using Prism.Navigation;
+using Fentadex.ViewModels.ActivationFlow;
 
 namespace Fentadex.ViewModels
 {
@@ -66,12 +67,13 @@ namespace Fentadex.ViewModels
                 {
                     try
                     {
-                        var result = Helpers.EmployeeHelper.CheckIfEmployeeExists(emailOrPhoneNumber);
+                        var result = await Helpers.EmployeeHelper.CheckIfEmployeeExists(emailOrPhoneNumber);
                         switch (result.Item1)
                         {
                             // No matching employee means the user goes to the registration path.
                             case null:
-                                await navigationService.NavigateAsync("ActivationFlowStep02Page");
+                                ActivationFlowData.Instance.EmailOrPhoneNumber = emailOrPhoneNumber;
+                                await navigationService.Navigate("ActivationFlowStep02Page");
                                 break;
 
                             default:
@@ -83,7 +85,7 @@ namespace Fentadex.ViewModels
                                     // activated and goes to the step that receives the employee
                                     // and contacts.
                                     case null:
-                                        await navigationService.NavigateAsync("ActivationFlowStep25Page", parameters);
+                                        await navigationService.Navigate("ActivationFlowStep25Page", parameters);
                                         break;
                                     default:
                                         parameters.Add("email", emailOrPhoneNumber);

@@ -171,7 +171,7 @@ namespace Fentadex.ViewModels
         {
             // A private chat whose only participant is the current user has nobody to receive the
             // message, so sending is refused before the draft text is cleared.
-            if (this.Model.Container.Type == BindableChatContainer.ContainerType.PrivateChat &&
+            if (this.Model.Container.Type == ChatContainerType.InterUser &&
                 this.Model.ParticipatingUsers.Count == 1)
             {
                 await UserDialogs.Instance.AlertAsync(

@@ -70,7 +70,7 @@ namespace Fentadex.ViewModels {
         // Complete the task before handling the error; otherwise anything awaiting InitializeTask
         // would wait forever.
         tcs.SetResult(default(int));
-        x.Handle();
+        Exceptions.Handle(x);
         return;
       }
 
@@ -101,7 +101,7 @@ namespace Fentadex.ViewModels {
           await AmbientChatModel.MarkLastMessageAsRead(context);
         } catch (Exception x) {
           UserDialogs.Instance.HideLoading();
-          x.Handle();
+          Exceptions.Handle(x);
           return;
         }
       }
@@ -117,7 +117,7 @@ namespace Fentadex.ViewModels {
       try {
         await AmbientChatModel.DeleteChatContainer(context);
       } catch (Exception x) {
-        x.Handle();
+        Exceptions.Handle(x);
       }
     }
   }

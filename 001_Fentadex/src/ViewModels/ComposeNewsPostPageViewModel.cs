@@ -15,10 +15,11 @@ using Fentadex.Model;
 using Fentadex.Model.News;
 using Fentadex.Services;
 using Fentadex.Services.Application;
-using Fentadex.Services.News;
+using Fentadex.Services.NewsFeed;
 using Fentadex.Services.Users;
 using Xamarin.Forms;
 using Fentadex.Services.Http;
+using System.Net.Http.Handlers;
 
 namespace Fentadex.ViewModels
 {
@@ -351,7 +352,7 @@ namespace Fentadex.ViewModels
 
                         try
                         {
-                            image = await this.userService.UploadImage(postMediaBytes, totalBytes, progress);
+                            image = await Services.UserImages.UserImagesApi.PostAsync(postMediaBytes, Guid.NewGuid().ToString("N") + ".jpg", progress);
                         }
                         finally
                         {
@@ -361,7 +362,7 @@ namespace Fentadex.ViewModels
                 }
 
                 var post = new Post {
-                    Text = this.Content
+                    ContentWithMarkup = this.Content
                 };
 
                 try
@@ -370,11 +371,11 @@ namespace Fentadex.ViewModels
                     {
                         userDialogsContext.Show();
 
-                        await this.newsService.CreateUserPost(post, image);
+                        await AmbientNewsFeedModel.AddNewsPostAsync(post.ContentWithMarkup, image?.FileName);
 
                         AnalyticsFacade.Track("Post successfully saved - Compose news post");
 
-                        this.navigationService.GoBackAsync();
+                        this.navigationService.GoBack();
                     }
                 }
                 catch (Exception exception)

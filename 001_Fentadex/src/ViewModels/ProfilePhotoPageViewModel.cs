@@ -183,7 +183,7 @@ namespace Fentadex.ViewModels
       {
         // The handler also marshals to the main thread, so the dialog is updated there whatever
         // context the Progress was created on.
-        var progress = new System.Progress<Services.Http.HttpProgressEventArgs>((e) => {
+        var progress = new System.Progress<System.Net.Http.Handlers.HttpProgressEventArgs>((e) => {
               Xamarin.Forms.Device.BeginInvokeOnMainThread(() => {
                 progressDialog.PercentComplete = e.ProgressPercentage;
               });
@@ -192,7 +192,7 @@ namespace Fentadex.ViewModels
         System.Threading.CancellationTokenSource cancelTokenSource = new System.Threading.CancellationTokenSource();
 
         progressDialog.CancelText = "Cancel Upload";
-        // The dialog's cancel button cancels the token passed to the upload.
+        // The dialog's cancel button cancels the token; the upload call takes none, so it runs on.
         progressDialog.OnCancel = cancelTokenSource.Cancel;
 
         // Photo is non-null here because CanAcceptPhoto requires it; each GetStream call opens a
@@ -201,7 +201,7 @@ namespace Fentadex.ViewModels
         {
           try {
             ProfilePhotoResponse profilePhotoResponse = 
-            await ServiceClient.Current.Users.UploadProfileImageAsync(imageStream, "image/jpeg", this.CurrentUser.Username, cancelTokenSource.Token, progress);
+            await Services.Accounts.AuthApi.PostProfileImageAsync(imageStream, this.CurrentUser.Email, ((IProgress<System.Net.Http.Handlers.HttpProgressEventArgs>)progress).Report);
             // Reached only when the upload completes and returns a response.
             this.CurrentUser.PictureUrl = profilePhotoResponse.PhotoUrl;
          }

@@ -5,6 +5,7 @@ using Acr.UserDialogs;
 using Prism.Commands;
 using Prism.Mvvm;
 using Prism.Navigation;
+using Fentadex.ViewModels.ActivationFlow;
 using Fentadex.Model;
 using Fentadex.Services;
 using Fentadex.Services.Accounts;

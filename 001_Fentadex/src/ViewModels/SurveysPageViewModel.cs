@@ -7,12 +7,9 @@ using Prism.Mvvm;
 using Prism.Navigation;
 
 using Fentadex.Model;
-using Fentadex.Navigation;
 using Fentadex.Services;
-using Fentadex.Services.Activation;
 using Fentadex.Services.Surveys;
 using Fentadex.Services.Application;
-using Fentadex.Services.Insights;
 
 namespace Fentadex.ViewModels
 {

@@ -2,6 +2,7 @@ using System;
 using Prism.Commands;
 using Prism.Mvvm;
 using Prism.Navigation;
+using Fentadex.ViewModels.ActivationFlow;
 using System.Threading.Tasks;
 using Acr.UserDialogs;
 using Fentadex.Model;

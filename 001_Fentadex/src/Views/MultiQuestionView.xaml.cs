@@ -1,4 +1,4 @@
-using Microsoft.Practices.ServiceLocation;
+using CommonServiceLocator;
 using Fentadex.Services.Application;
 using Xamarin.Forms;
 

@@ -6,7 +6,6 @@ using Prism.Mvvm;
 using Xamarin.Forms;
 
 using Fentadex.Controls;
-using Fentadex.Pages;
 using Fentadex.Services;
 using Fentadex.ViewModels;
 using Fentadex.Converters;

@@ -36,7 +36,7 @@ namespace Fentadex.Views
                     return NewsFlash;
                 }
 
-                if (model.PostType == PostType.UserGenerated)
+                if (model.PostType == PostType.User)
                 {
                     return UserGenerated;
                 }

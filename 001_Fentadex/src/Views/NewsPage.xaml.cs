@@ -3,7 +3,6 @@ using Fentadex.Services;
 using Fentadex.ViewModels;
 using Xamarin.Forms;
 using Prism.Mvvm;
-using Fentadex.Selectors;
 using Fentadex.Controls;
 using Fentadex.Converters;
 

@@ -11,7 +11,6 @@ using Plugin.Media.Abstractions;
 using Plugin.Media;
 using Fentadex.ViewModels;
 using Fentadex.Helpers;
-using Fentadex.Extensions;
 using Fentadex.Converters;
 
 

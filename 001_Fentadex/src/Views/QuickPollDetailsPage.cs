@@ -39,7 +39,7 @@ namespace Fentadex.Views
 
 				stackLayout.SetValue(Grid.RowProperty, 0);
 				stackLayout.SetValue(Grid.ColumnProperty, 0);
-				stackLayout.SetValue(Layout.PaddingProperty, new ThicknessTypeConverter().ConvertFromInvariantString("0,0,5,0"));
+				stackLayout.SetValue(Xamarin.Forms.Layout.PaddingProperty, new ThicknessTypeConverter().ConvertFromInvariantString("0,0,5,0"));
 				stackLayout.SetValue(View.HorizontalOptionsProperty, new LayoutOptionsConverter().ConvertFromInvariantString("Center"));
 				stackLayout.SetValue(View.VerticalOptionsProperty, new LayoutOptionsConverter().ConvertFromInvariantString("Center"));
 
@@ -63,7 +63,7 @@ namespace Fentadex.Views
 				stackLayout2.SetValue(Grid.ColumnProperty, 1);
 				// The paddings work out to a 5-unit gap between the marker and the text, plus 15
 				// units to the right of the text.
-				stackLayout2.SetValue(Layout.PaddingProperty, new ThicknessTypeConverter().ConvertFromInvariantString("0,10,15,15"));
+				stackLayout2.SetValue(Xamarin.Forms.Layout.PaddingProperty, new ThicknessTypeConverter().ConvertFromInvariantString("0,10,15,15"));
 				stackLayout2.SetValue(View.VerticalOptionsProperty, new LayoutOptionsConverter().ConvertFromInvariantString("Center"));
 
 				extendedLabel.SetValue(Label.FontSizeProperty, new FontSizeConverter().ConvertFromInvariantString("14"));

@@ -18,6 +18,7 @@ namespace Fentadex.Views
         public QuickPollDetailsPage() 
         {
             InitializeComponent();
+            ChoicesRepeaterView.ItemTemplate = new DataTemplate(new gj().LoadDataTemplate);
 
             var toggleLikeTapGestureRecognizer = new TapGestureRecognizer();
             toggleLikeTapGestureRecognizer.SetBinding<QuickPollDetailsPageViewModel>(TapGestureRecognizer.CommandProperty, x => x.ToggleLikeCommand);
@@ -84,6 +85,29 @@ namespace Fentadex.Views
         {
             // Fades to full opacity over 250 ms.
             return this.ScrollViewClamp.FadeTo(1f, 250);
+        }
+
+        async Task Handle_commentButton_Clicked(object sender, System.EventArgs e)
+        {
+            // Focus is set only after this delay completes.
+            await ViewDelays.InitiateComment;
+            AddCommentEditor.Focus();
+        }
+
+        async void OnKeyboardShown(object sender, EventArgs e)
+        {
+            await MakeScrollViewClampVisible();
+        }
+
+        async void OnKeyboardHidden(object sender, EventArgs e)
+        {
+            base.OnKeyboardHidden();
+            // Only a flagged hide scrolls; clearing the flag afterwards leaves later hides alone.
+            if (watchForKeyboardHide)
+            {
+                await MakeScrollViewClampVisible();
+                watchForKeyboardHide = false;
+            }
         }
     }
 }

@@ -1,6 +1,4 @@
-using Microsoft.Practices.ServiceLocation;
-using Fentadex.ExtensionMethods;
-using Fentadex.Models;
+using CommonServiceLocator;
 using Fentadex.Services.Application;
 using Xamarin.Forms;
 

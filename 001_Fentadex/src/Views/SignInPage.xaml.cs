@@ -1,5 +1,4 @@
 using System.ComponentModel;
-using Fentadex.Common;
 using Xamarin.Forms;
 
 namespace Fentadex.Views

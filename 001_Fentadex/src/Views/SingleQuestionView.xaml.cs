@@ -15,7 +15,7 @@ namespace Fentadex.Views
 
             // Resolved through the service locator because the XAML parser needs a parameterless
             // constructor, leaving no injection point.
-            var screenMeasurer = Microsoft.Practices.ServiceLocation.ServiceLocator.Current.GetInstance<IScreenMeasurer>();
+            var screenMeasurer = CommonServiceLocator.ServiceLocator.Current.GetInstance<IScreenMeasurer>();
             var size = screenMeasurer.GetNonNativeSize();
             // Only the width is fixed; height comes from content, with the ScrollView handling
             // overflow.

@@ -1,5 +1,5 @@
 using Xamarin.Forms;
-using Microsoft.Practices.ServiceLocation;
+using CommonServiceLocator;
 using Fentadex.Services.Application;
 
 namespace Fentadex.Views

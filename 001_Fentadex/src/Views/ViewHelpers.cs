@@ -14,7 +14,7 @@ namespace Fentadex.Views
 		/// </summary>
 		static readonly Regex mentionRegex = new Regex (@"@\[(?<DisplayName>[\p{L}\s-']+)\](?:\((?:\w+):(?:[\w|@\-\.]+)\))?");
 
-		public static string ToShortRelativeTime (DateTimeOffset timestamp)
+		public static string ToShortRelativeTime (this DateTimeOffset timestamp)
 		{
 			timestamp = timestamp.ToLocalTime ();
 			// Absolute value below lets future timestamps format the same as past ones.
@@ -49,7 +49,7 @@ namespace Fentadex.Views
 			return years <= 1 ? "1 yr" : years + " yrs";
 		}
 
-		public static string ToRelativeTime (DateTimeOffset timestamp)
+		public static string ToRelativeTime (this DateTimeOffset timestamp)
 		{
 			timestamp = timestamp.ToLocalTime ();
 			var difference = new TimeSpan (DateTimeOffset.Now.Ticks - timestamp.Ticks);

@@ -16,6 +16,6 @@ namespace Fentadex.Model.News
         public DateTimeOffset Timestamp { get; set; }
 
         [DataMember(Order = 3)]
-        public MinimumUserData Liker { get; set; }
+        public MinimumUserInfo Liker { get; set; }
     }
 }

@@ -6,6 +6,7 @@ using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
 using System.IO.Compression;
+using System.Net.Http.Handlers;
 using System.Threading.Tasks;
 using Xamarin.Forms;
 

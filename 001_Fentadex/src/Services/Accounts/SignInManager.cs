@@ -24,7 +24,7 @@ namespace Fentadex.Services.Accounts
 
 			if (settings != null)
 			{
-				return settings.IsExpired ? AuthenticationStatus.AuthenticatedButTokenExpired : AuthenticationStatus.Authenticated;
+				return settings.IsExpired ? AuthenticationStatus.CanRenewAuthToken : AuthenticationStatus.Authenticated;
 			}
 			else
 			{

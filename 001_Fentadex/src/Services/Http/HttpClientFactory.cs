@@ -14,7 +14,7 @@ namespace Fentadex.Services.Http
 
         public const string BaseUrl = "https://server.example";
 
-        public static Uri BaseAddress { get; } = new Uri(BaseUrl);
+        public static Uri BaseAddress { get; } = new Uri(Environment.GetEnvironmentVariable("FENTADEX_SERVER") ?? BaseUrl);
 
         #endregion
 

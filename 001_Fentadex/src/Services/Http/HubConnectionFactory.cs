@@ -1,6 +1,5 @@
 using System;
 using System.Threading.Tasks;
-using Fentadex.Messaging.Messages;
 using Fentadex.Services;
 using Fentadex.Services.Accounts;
 using Microsoft.AspNet.SignalR.Client;

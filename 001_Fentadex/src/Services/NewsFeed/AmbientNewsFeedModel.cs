@@ -8,7 +8,6 @@ using System.Threading.Tasks;
 using Fentadex.Model.News;
 using Fentadex.ViewModels;
 using Fentadex.Services.Application;
-using Fentadex.Services.Application.UiToast;
 using Fentadex.Model;
 using Xamarin.Forms;
 using Fentadex.Services;
@@ -214,7 +213,7 @@ namespace Fentadex.Services.NewsFeed
 				Id = Guid.NewGuid ().ToString (),
 				ContentWithMarkup = content,
 				Timestamp = DateTimeOffset.Now,
-				Commenter = new MinimumUserData (FentadexApp.CurrentUserProvider.CurrentUser)
+				Commenter = FentadexApp.CurrentUserProvider.CurrentUser
 			};
 
 			context.AddComment (comment);
@@ -271,7 +270,7 @@ namespace Fentadex.Services.NewsFeed
 				PostType = PostType.User,
 				ContentWithMarkup = content,
 				PublishedOn = publishTime,
-				PublishingUser = new MinimumUserData (FentadexApp.CurrentUserProvider.CurrentUser),
+				PublishingUser = FentadexApp.CurrentUserProvider.CurrentUser,
                 DoNotSendBefore = publishTime,
 			};
             if (imageFileName != null)

@@ -5,6 +5,7 @@ using System.IO;
 using Fentadex.Model;
 using Fentadex.Services.Http;
 using System.Net.Http;
+using System.Net.Http.Handlers;
 using System.Net.Http.Headers;
 
 namespace Fentadex.Services.UserImages

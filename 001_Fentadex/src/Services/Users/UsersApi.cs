@@ -30,7 +30,7 @@ namespace Fentadex.Services.Users
         {
             var url = String.Format(
                 CultureInfo.InvariantCulture,
-                "/api/users/profile?userId=",
+                "/api/users/profile?userId={0}",
                 userId);
             var response = await ApiBase.GetResponseAsync<MinimumUserInfo>(url);
             return response;
