@@ -40,7 +40,7 @@ namespace Fentadex.Services.Application
             {
                 var progress = UserDialogs.Instance.Progress("Loading...", null, "Cancel", true);
 
-                var appIsOutOfDate = await CheckAppVersion(progress);
+                var appIsOutOfDate = !await CheckAppVersion(progress);
 
                 // When CheckAppVersion returns false, startup tasks are skipped and waiters are
                 // released immediately.
