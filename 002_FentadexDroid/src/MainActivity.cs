@@ -10,6 +10,7 @@ using Android.Widget;
 using Splat;
 using Fentadex.Droid;
 using Fentadex.ViewModels;
+using Fentadex.ViewModels.ActivationFlow;
 using Xamarin;
 using Xamarin.Forms;
 using Xamarin.Forms.Platform.Android;

@@ -123,7 +123,7 @@ namespace Fentadex.Droid
 			if (string.IsNullOrWhiteSpace(registrationId))
 				return;
 
-			await AuthApi.RegisterDeviceAsync(PlatformType.Android, registrationId);
+			await AuthApi.RegisterDeviceAsync(PlatformType.Google, registrationId);
 		}
 	}
 }

@@ -29,10 +29,11 @@ namespace Fentadex.Tests
             listener.Stop();
             Url = "http://127.0.0.1:" + port;
 
-            var root = AppContext.BaseDirectory;
-            while (!File.Exists(Path.Combine(root, "Fentadex.sln")))
-                root = Path.GetDirectoryName(root);
-            var dll = Directory.GetFiles(Path.Combine(root, "stubs", "Server", "bin"), "Server.dll", SearchOption.AllDirectories)
+            // Built beside the tests: in the same artifacts folder, or in the project's own bin.
+            var folders = new List<string> { Path.Combine(AppContext.BaseDirectory, "..", "..", "Server") };
+            for (var root = AppContext.BaseDirectory; root != null; root = Path.GetDirectoryName(root))
+                folders.Add(Path.Combine(root, "stubs", "Server", "bin"));
+            var dll = folders.Where(Directory.Exists).SelectMany(d => Directory.GetFiles(d, "Server.dll", SearchOption.AllDirectories))
                 .OrderByDescending(File.GetLastWriteTimeUtc).First();
             var info = new ProcessStartInfo("dotnet") { RedirectStandardOutput = true, UseShellExecute = false, WorkingDirectory = Path.GetDirectoryName(dll) };
             foreach (var arg in new[] { dll, "--urls", Url })

@@ -7,6 +7,8 @@ using Xamarin.Forms;
 using Xamarin.Forms.Platform.Android;
 using Color = Android.Graphics.Color;
 
+[assembly: ExportRenderer(typeof(ExtendedEditor), typeof(Fentadex.Droid.Renderers.ExtendedEditorRenderer))]
+
 namespace Fentadex.Droid.Renderers
 {
     /// <summary>

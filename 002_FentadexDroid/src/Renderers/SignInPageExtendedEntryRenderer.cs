@@ -7,6 +7,8 @@ using Color = Xamarin.Forms.Color;
 using EntryRenderer = Xamarin.Forms.Platform.Android.EntryRenderer;
 using View = Android.Views.View;
 
+[assembly: ExportRenderer(typeof(Fentadex.Controls.SignInPageExtendedEntry), typeof(SignInPageExtendedEntryRenderer))]
+
 namespace Fentadex.Droid.Renderers
 {
     /// <summary>

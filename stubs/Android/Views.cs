@@ -1,0 +1,176 @@
+// Stands in for Mono.Android's Android.Graphics (.Drawables), Android.Views, Android.Widget and notification types
+// (Android.App.Notification*, PendingIntent, Android.Support.V4/V7.App.NotificationCompat) the Droid head uses:
+// plain objects that keep what was set on them.
+using System;
+using System.Collections.Generic;
+using System.IO;
+using Android.Content;
+using Android.Content.Res;
+using Android.Graphics;
+using Android.Graphics.Drawables;
+
+namespace Android.Graphics
+{
+	public struct Color
+	{
+		readonly int argb;
+		public Color(int argb) { this.argb = argb; }
+		public Color(int r, int g, int b, int a) { argb = (a << 24) | (r << 16) | (g << 8) | b; }
+		public byte A => (byte)(argb >> 24);
+		public byte R => (byte)(argb >> 16);
+		public byte G => (byte)(argb >> 8);
+		public byte B => (byte)argb;
+		public int ToArgb() => argb;
+		public override string ToString() => "#" + argb.ToString("X8");
+	}
+
+	public enum TypefaceStyle { Normal, Bold, Italic, BoldItalic }
+
+	public class Typeface : Java.Lang.Object
+	{
+		public string Source { get; private set; }
+		// Reads the font asset; a missing file fails as on the device.
+		public static Typeface CreateFromAsset(AssetManager mgr, string path)
+		{
+			using (mgr.Open(path)) return new Typeface { Source = path };
+		}
+	}
+
+	public class PorterDuff { public enum Mode { Clear, Src, Dst, SrcOver, DstOver, SrcIn, DstIn } }
+
+	public class Bitmap : Java.Lang.Object { public string Source { get; internal set; } public byte[] Data { get; internal set; } }
+
+	public static class BitmapFactory
+	{
+		public static Bitmap DecodeResource(Resources res, int id)
+		{
+			using (var s = res.OpenRawResource(id))
+			using (var m = new MemoryStream()) { s.CopyTo(m); return new Bitmap { Source = res.GetResourceName(id), Data = m.ToArray() }; }
+		}
+	}
+}
+
+namespace Android.Graphics.Drawables
+{
+	public class Drawable : Java.Lang.Object
+	{
+		public Color? ColorFilter { get; private set; }
+		public PorterDuff.Mode FilterMode { get; private set; }
+		public void SetColorFilter(Color color, PorterDuff.Mode mode) { ColorFilter = color; FilterMode = mode; }
+	}
+
+	public class ColorDrawable : Drawable { public ColorDrawable(Color color) { Color = color; } public Color Color { get; } }
+
+	public class GradientDrawable : Drawable
+	{
+		public Color Color { get; private set; }
+		public float CornerRadius { get; private set; }
+		public int StrokeWidth { get; private set; }
+		public Color StrokeColor { get; private set; }
+		public void SetColor(Color color) => Color = color;
+		public void SetCornerRadius(float radius) => CornerRadius = radius;
+		public void SetStroke(int width, Color color) { StrokeWidth = width; StrokeColor = color; }
+	}
+}
+
+namespace Android.Views
+{
+	[Flags] public enum GravityFlags { NoGravity = 0, CenterHorizontal = 1, Left = 3, Right = 5, CenterVertical = 16, Top = 48, Bottom = 80, Center = 17 }
+	[Flags] public enum SoftInput { AdjustResize = 16, AdjustPan = 32 }
+
+	public class View : Java.Lang.Object
+	{
+		public string ContentDescription { get; set; }
+		public Drawable Background { get; set; }
+		public bool VerticalScrollBarEnabled { get; set; } = true;
+	}
+}
+
+namespace Android.Widget
+{
+	public class TextView : Android.Views.View
+	{
+		public string Text { get; set; }
+		public string Hint { get; set; }
+		public Typeface Typeface { get; private set; }
+		public TypefaceStyle TypefaceStyle { get; private set; }
+		public Color? TextColor { get; private set; }
+		public Color? HintTextColor { get; private set; }
+		public Android.Views.GravityFlags Gravity { get; set; }
+		public void SetTypeface(Typeface tf, TypefaceStyle style) { Typeface = tf; TypefaceStyle = style; }
+		public void SetTextColor(Color color) => TextColor = color;
+		public void SetHintTextColor(Color color) => HintTextColor = color;
+	}
+
+	// An EditText comes with its underline background, which renderers may tint or replace.
+	public class EditText : TextView { public EditText() { Background = new Drawable(); } }
+
+	public class Button : TextView { }
+}
+
+namespace Android.App
+{
+	public class Notification : Java.Lang.Object
+	{
+		public int SmallIcon { get; internal set; }
+		public Bitmap LargeIcon { get; internal set; }
+		public string ContentTitle { get; internal set; }
+		public string ContentText { get; internal set; }
+		public string BigText { get; internal set; }
+		public PendingIntent ContentIntent { get; internal set; }
+	}
+
+	// The status bar: posted notifications by id.
+	public class NotificationManager : Java.Lang.Object
+	{
+		public IDictionary<int, Notification> Posted { get; } = new Dictionary<int, Notification>();
+		public void Notify(int id, Notification notification) { lock (Posted) Posted[id] = notification; }
+		public void Cancel(int id) { lock (Posted) Posted.Remove(id); }
+	}
+
+	[Flags] public enum PendingIntentFlags { UpdateCurrent = 134217728 }
+
+	public class PendingIntent : Java.Lang.Object
+	{
+		public int RequestCode { get; private set; }
+		public Intent Intent { get; private set; }
+		public static PendingIntent GetActivity(Context context, int requestCode, Intent intent, PendingIntentFlags flags) => new PendingIntent { RequestCode = requestCode, Intent = intent };
+	}
+}
+
+namespace Android.Support.V4.App
+{
+	public class NotificationCompat
+	{
+		public abstract class Style { internal abstract void Apply(Android.App.Notification n); }
+
+		public class BigTextStyle : Style
+		{
+			string text;
+			public BigTextStyle BigText(string cs) { text = cs; return this; }
+			internal override void Apply(Android.App.Notification n) => n.BigText = text;
+		}
+
+		public class Builder
+		{
+			readonly Android.App.Notification n = new Android.App.Notification();
+			Style style;
+			public Builder(Context context) { }
+			public Builder SetSmallIcon(int icon) { n.SmallIcon = icon; return this; }
+			public Builder SetLargeIcon(Bitmap icon) { n.LargeIcon = icon; return this; }
+			public Builder SetContentTitle(string title) { n.ContentTitle = title; return this; }
+			public Builder SetContentText(string text) { n.ContentText = text; return this; }
+			public Builder SetStyle(Style s) { style = s; return this; }
+			public Builder SetContentIntent(Android.App.PendingIntent intent) { n.ContentIntent = intent; return this; }
+			public Android.App.Notification Build() { style?.Apply(n); return n; }
+		}
+	}
+}
+
+namespace Android.Support.V7.App
+{
+	public class NotificationCompat : Android.Support.V4.App.NotificationCompat
+	{
+		public new class Builder : Android.Support.V4.App.NotificationCompat.Builder { public Builder(Context context) : base(context) { } }
+	}
+}

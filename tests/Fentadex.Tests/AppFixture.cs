@@ -1,0 +1,68 @@
+using System;
+using System.IO;
+using Fentadex.Launcher;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+namespace Fentadex.Tests
+{
+    [CollectionDefinition("app")]
+    public class AppCollection : ICollectionFixture<AppFixture>
+    {
+    }
+
+    /// <summary>
+    /// One stand-in server and one phone for the whole run: the app keeps its state in statics, as
+    /// on a device, so every test works the same app, started through MainActivity as the
+    /// launcher does.
+    /// </summary>
+    public sealed class AppFixture : IDisposable
+    {
+        public const string Password = "Passw0rd!";
+
+        public TestServer Server { get; } = new TestServer();
+
+        public Phone Phone { get; private set; }
+
+        public AppFixture()
+        {
+            Environment.SetEnvironmentVariable("FENTADEX_SERVER", Server.Url);
+            Environment.SetEnvironmentVariable("FENTADEX_DATA_DIR", Directory.CreateTempSubdirectory("fentadex-tests").FullName);
+            Launch();
+        }
+
+        /// <summary>Starts MainActivity again, as the launcher would, with a fentadex:// link when given.</summary>
+        public Phone Launch(string link = null)
+        {
+            return Phone = Phone.Start(link);
+        }
+
+        /// <summary>Signs out if signed in, then signs in on the sign-in page and waits for the news feed.</summary>
+        public void SignIn(string user, string password = Password)
+        {
+            SignOut();
+            Phone.Type("Email or Phone Number", user);
+            Phone.Type("Password", password);
+            Phone.Tap("SIGN IN");
+            Phone.WaitFor("== NEWS ==", 30000);
+            Phone.Settle();
+        }
+
+        /// <summary>Signs out through the menu when the app shows the signed-in pages.</summary>
+        public void SignOut()
+        {
+            if (Phone.Settle().Contains("== SignInPage =="))
+                return;
+            Phone.Tap("menu");
+            Phone.Tap("Log out");
+            Phone.Answer(Acr.UserDialogs.DialogHost.Current.Buttons[0]);
+            Phone.WaitFor("== SignInPage ==", 30000);
+        }
+
+        public void Dispose()
+        {
+            Server.Dispose();
+        }
+    }
+}
