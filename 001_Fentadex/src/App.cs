@@ -128,9 +128,9 @@ namespace Fentadex
 		/// <param name="platforms"></param>
 		public static void PreventRefreshOnResume(params TargetPlatform[] platforms)
 		{
-			// A null array applies to every platform. Otherwise the flag is cleared only when
-			// Device.OS is in the list.
-			if (platforms != null && Array.Exists(platforms, x => x == Device.OS) == false)
+			// A null or empty array (no platform named) applies to every platform. Otherwise the flag
+			// is cleared only when Device.OS is in the list.
+			if (platforms != null && platforms.Length > 0 && Array.Exists(platforms, x => x == Device.OS) == false)
 			{
 				return;
 			}

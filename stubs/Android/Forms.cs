@@ -144,6 +144,8 @@ namespace Xamarin.Forms.Platform.Android
 					nativeView = visual is Label ? new TextView() : visual is Entry || visual is Editor ? new EditText() : visual is Button ? new global::Android.Widget.Button() : new AView();
 					views.Add(visual, nativeView);
 				}
+				// A focus request (Focus/Unfocus) is granted at once, as the device's input views do.
+				if (visual is InputView) visual.FocusChangeRequested += (s, e) => { visual.SetValueFromRenderer(VisualElement.IsFocusedPropertyKey, e.Focus); e.Result = true; };
 				Forms.SendViewInitialized(visual, nativeView);
 			}
 			foreach (var child in ((IElementController)element).LogicalChildren.ToList())

@@ -48,7 +48,7 @@ public class User
 	public List<string> Channels { get; set; } = new();
 }
 
-public class Device { public string Platform { get; set; } public string DeviceToken { get; set; } }
+public class Device { public string Platform { get; set; } public string DeviceToken { get; set; } public string Session { get; set; } }
 
 public class PostState
 {

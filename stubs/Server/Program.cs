@@ -45,6 +45,8 @@ static string F(HttpContext c, string key) => c.Request.Form[key].ToString();
 // ---- auth ----
 var auth = app.MapGroup("/api/auth");
 auth.MapGet("/latest-version", () => st.Data.LatestVersion);
+// Publishing a release: the version the app's start-up check then compares itself with.
+auth.MapPut("/latest-version", (AppVersion v) => st.L(() => st.Data.LatestVersion = v));
 auth.MapPost("/sign-in", (HttpContext c) => st.L(() =>
 {
 	var u = st.FindUser(F(c, "UserName"));
@@ -79,12 +81,18 @@ auth.MapPost("/register-device", (HttpContext c) => st.L(() =>
 {
 	var u = Me(c);
 	u.Devices.RemoveAll(d => d.DeviceToken == F(c, "DeviceToken"));
-	u.Devices.Add(new Device { Platform = F(c, "Platform"), DeviceToken = F(c, "DeviceToken") });
+	u.Devices.Add(new Device { Platform = F(c, "Platform"), DeviceToken = F(c, "DeviceToken"), Session = c.Request.Headers.Authorization });
+	Console.WriteLine($"Push: registered {F(c, "Platform")} device {F(c, "DeviceToken")} of {u.FullName}");
 	return Results.Ok();
 }));
+// The app signs out with the token "Ignored": the device its session registered is the one that goes.
 auth.MapPost("/unregister-device", (HttpContext c) => st.L(() =>
 {
-	Me(c).Devices.RemoveAll(d => d.DeviceToken == F(c, "DeviceToken"));
+	foreach (var d in Me(c).Devices.Where(d => d.DeviceToken == F(c, "DeviceToken") || d.Session == c.Request.Headers.Authorization).ToList())
+	{
+		Me(c).Devices.Remove(d);
+		Console.WriteLine($"Push: unregistered {d.Platform} device {d.DeviceToken} of {Me(c).FullName}");
+	}
 	return Results.Ok();
 }));
 auth.MapPost("/upload-profile-photo", async (HttpContext c) =>

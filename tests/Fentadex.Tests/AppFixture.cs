@@ -32,9 +32,14 @@ namespace Fentadex.Tests
             Launch();
         }
 
-        /// <summary>Starts MainActivity again, as the launcher would, with a fentadex:// link when given.</summary>
+        /// <summary>
+        /// Starts MainActivity again, as the launcher would, with a fentadex:// link when given; the
+        /// running one is stopped first, as when the user leaves it.
+        /// </summary>
         public Phone Launch(string link = null)
         {
+            if (Phone != null && !Phone.Asleep)
+                Phone.Sleep();
             return Phone = Phone.Start(link);
         }
 

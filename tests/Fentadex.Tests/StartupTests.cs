@@ -36,6 +36,8 @@ namespace Fentadex.Tests
                 "UserGeneratedItemDetailsPage", "SurveysPage", "TakeSurveyPage", "QuickPollDetailsPage", "VerifySmsCodePage",
                 "SetPasswordPage", "ActivationFlowStep01Page", "ActivationFlowStep02Page", "ActivationFlowStep25Page", "ViewLikersPage",
             };
+            // Signed in, as the signed-in pages load their data when bound.
+            app.SignIn("liam@northwind.example");
             MainLoop.Run(() =>
             {
                 foreach (var name in pages)

@@ -51,6 +51,12 @@ namespace Fentadex.Tests
                 throw new InvalidOperationException("the stand-in server did not start");
         }
 
+        /// <summary>Whether the server's console has shown a line with the text.</summary>
+        public bool Printed(string text)
+        {
+            lock (console) return console.Any(l => l.Contains(text));
+        }
+
         /// <summary>The newest code the server's SMS gateway sent about the user (name or phone in the line).</summary>
         public string LastCodeFor(string who)
         {

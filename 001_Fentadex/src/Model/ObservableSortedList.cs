@@ -1,3 +1,4 @@
+using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Collections.Specialized;
@@ -8,16 +9,17 @@ namespace Fentadex.Model
     /// <summary>
     /// A collection kept in its comparer's order (an item goes after those that compare equal to
     /// it) that reports every change. With trackItemChanges, an item that raises PropertyChanged
-    /// and no longer sorts where it stands is moved to its new place.
+    /// and no longer sorts where it stands is moved to its new place; the two-argument form tracks
+    /// them too (SurveyQuestion.HandleMove renumbers the choices in list order after a move).
     /// </summary>
-    public class ObservableSortedList<T> : ICollection<T>, INotifyCollectionChanged, INotifyPropertyChanged
+    public class ObservableSortedList<T> : ICollection<T>, IList, INotifyCollectionChanged, INotifyPropertyChanged
     {
         private readonly List<T> items;
         private readonly IComparer<T> comparer;
         private readonly bool trackItemChanges;
 
         public ObservableSortedList(int capacity, IComparer<T> comparer)
-            : this(capacity, comparer, false)
+            : this(capacity, comparer, true)
         {
         }
 
@@ -78,6 +80,19 @@ namespace Fentadex.Model
         public IEnumerator<T> GetEnumerator() => this.items.GetEnumerator();
 
         IEnumerator IEnumerable.GetEnumerator() => this.GetEnumerator();
+
+        // IList, for bindings that take a list (CarouselLayout.ItemsSource): read by index; the order stays the comparer's.
+        object IList.this[int index] { get => this.items[index]; set => throw new NotSupportedException(); }
+        bool IList.IsFixedSize => false;
+        bool ICollection.IsSynchronized => false;
+        object ICollection.SyncRoot => ((ICollection)this.items).SyncRoot;
+        int IList.Add(object value) { this.Add((T)value); return this.IndexOf((T)value); }
+        bool IList.Contains(object value) => value is T item && this.Contains(item);
+        int IList.IndexOf(object value) => value is T item ? this.IndexOf(item) : -1;
+        void IList.Insert(int index, object value) => throw new NotSupportedException();
+        void IList.Remove(object value) { if (value is T item) this.Remove(item); }
+        void IList.RemoveAt(int index) => this.Remove(this.items[index]);
+        void ICollection.CopyTo(Array array, int index) => ((ICollection)this.items).CopyTo(array, index);
 
         /// <summary>
         /// Inserts after the last item that sorts before or equal to the new one; returns where.

@@ -50,6 +50,7 @@ namespace Fentadex.ViewModels
             // Load-more is enabled only while the shared feed state reports more posts are
             // available.
             this.loadMorePostsCommand = DelegateCommand.FromAsyncHandler(this.ExecuteLoadMorePosts, this.CanLoadMorePosts);
+            AmbientNewsFeedModel.NewsFeedState.PropertyChanged += (sender, e) => this.loadMorePostsCommand.RaiseCanExecuteChanged();
         }
 
         public BindableNewsPost SelectedPost

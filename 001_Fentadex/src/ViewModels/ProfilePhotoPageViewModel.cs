@@ -192,7 +192,7 @@ namespace Fentadex.ViewModels
         System.Threading.CancellationTokenSource cancelTokenSource = new System.Threading.CancellationTokenSource();
 
         progressDialog.CancelText = "Cancel Upload";
-        // The dialog's cancel button cancels the token; the upload call takes none, so it runs on.
+        // The dialog's cancel button cancels the token passed to the upload.
         progressDialog.OnCancel = cancelTokenSource.Cancel;
 
         // Photo is non-null here because CanAcceptPhoto requires it; each GetStream call opens a
@@ -201,7 +201,7 @@ namespace Fentadex.ViewModels
         {
           try {
             ProfilePhotoResponse profilePhotoResponse = 
-            await Services.Accounts.AuthApi.PostProfileImageAsync(imageStream, this.CurrentUser.Email, ((IProgress<System.Net.Http.Handlers.HttpProgressEventArgs>)progress).Report);
+            await Services.Accounts.AuthApi.PostProfileImageAsync(imageStream, this.CurrentUser.Email, ((IProgress<System.Net.Http.Handlers.HttpProgressEventArgs>)progress).Report, cancelTokenSource.Token);
             // Reached only when the upload completes and returns a response.
             this.CurrentUser.PictureUrl = profilePhotoResponse.PhotoUrl;
          }

@@ -133,6 +133,7 @@ namespace Fentadex.ViewModels
 
             if (result.Succeeded)
             {
+                SettingsStore.SerializeToSettings(SettingsStoreKeys.ActivationFlowCompleted, true);
                 UserDialogs.Instance.ShowSuccess("Password set!" + Environment.NewLine + "We'll sign you in.",
                     2000);
 

@@ -33,16 +33,33 @@ namespace Fentadex.Launcher
 		{
 			var phone = new Phone();
 			MediaDevice.GetImageFile = phone.AskPhoto;
-			MainLoop.Run(() =>
-			{
-				phone.Activity = new MainActivity { Intent = link == null ? new Intent(Intent.ActionMain) : new Intent(Intent.ActionView, Android.Net.Uri.Parse(link)) };
-				phone.Activity.PerformCreate(null);
-			});
+			phone.Open(link == null ? new Intent(Intent.ActionMain) : new Intent(Intent.ActionView, Android.Net.Uri.Parse(link)));
 			return phone;
 		}
 
-		public void Sleep() => MainLoop.Run(() => Activity.PerformStop());
-		public void Resume() => MainLoop.Run(() => Activity.PerformRestart());
+		// Starts the activity the intent names (MainActivity when it names none) with that intent.
+		void Open(Intent intent) => MainLoop.Run(() =>
+		{
+			Activity = (MainActivity)System.Activator.CreateInstance(intent.Component ?? typeof(MainActivity));
+			Activity.Intent = intent;
+			Activity.PerformCreate(null);
+		});
+
+		// Tapping a posted notification sends its pending intent.
+		public void TapNotification(int id)
+		{
+			var notifications = (NotificationManager)Android.App.Application.Context.GetSystemService(Context.NotificationService);
+			Notification n;
+			lock (notifications.Posted)
+				if (!notifications.Posted.TryGetValue(id, out n)) throw new InvalidOperationException("no notification " + id);
+			Open(n.ContentIntent.Intent);
+		}
+
+		// Whether the app is in the background (stopped, as on leaving it).
+		public bool Asleep { get; private set; }
+
+		public void Sleep() { MainLoop.Run(() => Activity.PerformStop()); Asleep = true; }
+		public void Resume() { MainLoop.Run(() => Activity.PerformRestart()); Asleep = false; }
 		public void Back() => MainLoop.Run(() => Activity.OnBackPressed());
 
 		async Task<string> AskPhoto(string kind)
@@ -57,6 +74,8 @@ namespace Fentadex.Launcher
 
 		public void Answer(string button)
 		{
+			// A loading or progress dialog with a cancel button is answered by that button.
+			if (DialogHost.Current == null && DialogHost.Busy?.OnCancel != null && string.Equals(DialogHost.Busy.CancelText, button, StringComparison.OrdinalIgnoreCase)) { DialogHost.Busy.Cancel(); return; }
 			var dialog = DialogHost.Current ?? throw new InvalidOperationException("no dialog is open");
 			if (!dialog.Answer(button)) throw new InvalidOperationException("the dialog has no button " + button);
 		}
@@ -78,7 +97,7 @@ namespace Fentadex.Launcher
 			switch (Find(key, false))
 			{
 				case Button b: if (b.IsEnabled) ((IButtonController)b).SendClicked(); break;
-				case ToolbarItem t: ((IMenuItemController)t).Activate(); break;
+				case MenuItem t: ((IMenuItemController)t).Activate(); break;
 				case MasterDetailPage md: md.IsPresented = !md.IsPresented; break;
 				case Switch s: s.IsToggled = !s.IsToggled; break;
 				case View v: foreach (var g in v.GestureRecognizers.OfType<TapGestureRecognizer>()) g.SendTapped(v); break;
@@ -114,7 +133,7 @@ namespace Fentadex.Launcher
 		}
 
 		static IEnumerable<string> Names(object target) => target is Element e
-			? new[] { e.StyleId, e.AutomationId, (e as ToolbarItem)?.Text, (e as Entry)?.Placeholder, (e as Editor)?.Placeholder, e is MasterDetailPage ? "menu" : Text(e) }
+			? new[] { e.StyleId, e.AutomationId, (e as MenuItem)?.Text, (e as Entry)?.Placeholder, (e as Editor)?.Placeholder, e is MasterDetailPage ? "menu" : e is SearchBar ? "search" : Text(e) }
 			: new string[0];
 
 		// Waits until the screen has stayed the same for a moment with no loading shown, and returns it.
@@ -166,7 +185,7 @@ namespace Fentadex.Launcher
 				foreach (var item in page.ToolbarItems) sb.AppendLine(Target(item) + " toolbar " + Clean(item.Text));
 				if (page is ContentPage c) Walk(c.Content, sb);
 			}
-			if (DialogHost.Busy != null) sb.AppendLine("-- loading: " + DialogHost.BusyTitle + (DialogHost.BusyPercent is int p ? " " + p + "%" : ""));
+			if (DialogHost.Busy != null) sb.AppendLine("-- loading: " + DialogHost.BusyTitle + (DialogHost.BusyPercent is int p ? " " + p + "%" : "") + (DialogHost.Busy.OnCancel != null ? " -- answer " + DialogHost.Busy.CancelText : ""));
 			if (DialogHost.Toast != null) sb.AppendLine("-- toast: " + DialogHost.Toast);
 			foreach (var dialog in DialogHost.Pending.Take(1))
 				sb.AppendLine("-- dialog: " + string.Join(": ", new[] { dialog.Title, dialog.Message }.Where(s => !string.IsNullOrEmpty(s))) + " -- answer " + string.Join(" | ", dialog.Buttons));
@@ -192,6 +211,7 @@ namespace Fentadex.Launcher
 			{
 				case Entry e: Line(Target(e) + " entry " + e.Placeholder + ": \"" + (e.IsPassword ? new string('*', e.Text?.Length ?? 0) : e.Text) + "\""); return;
 				case Editor e: Line(Target(e) + " editor " + e.Placeholder + ": \"" + e.Text + "\""); return;
+				case SearchBar e: Line(Target(e) + " search: \"" + e.Text + "\""); return;
 				case Button b: Line(Target(b) + " button " + Clean(b.Text) + (b.IsEnabled ? "" : " (disabled)")); return;
 				case Switch s: Line(Target(s) + " switch " + (s.IsToggled ? "on" : "off")); return;
 				case Slider s: Line(Target(s) + " slider " + s.Value + " (" + s.Minimum + "-" + s.Maximum + ")"); return;
@@ -210,6 +230,8 @@ namespace Fentadex.Launcher
 				foreach (Cell cell in ((ITemplatedItemsView<Cell>)list).TemplatedItems)
 				{
 					Line("#" + items.Count + " " + Text(cell));
+					// Its context actions (a long press on the device).
+					foreach (var action in cell.ContextActions) Line("    " + Target(action) + " hold: " + Clean(action.Text));
 					items.Add((list, index++, cell));
 				}
 			}

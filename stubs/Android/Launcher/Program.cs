@@ -5,7 +5,7 @@ using System.Linq;
 using Android.OS;
 using Fentadex.Launcher;
 
-const string help = "commands: tap <text|id|n>, type <field|n> <text> (quote a field with spaces), pick <n>, back, answer <button>, photo [path],\n  sleep, resume, broadcast <boot|registration|receive|action> [key=value ...], quit";
+const string help = "commands: tap <text|id|n|notification n>, type <field|n> <text> (quote a field with spaces), pick <n>, back, answer <button>, photo [path],\n  sleep, resume, broadcast <boot|registration|receive|action> [key=value ...], quit";
 var actions = new System.Collections.Generic.Dictionary<string, string> { ["boot"] = Android.Content.Intent.ActionBootCompleted,
 	["registration"] = "com.google.android.c2dm.intent.REGISTRATION", ["receive"] = "com.google.android.c2dm.intent.RECEIVE" };
 MainLoop.Crashed += e => Console.WriteLine("!! the app crashed: " + e.Message);
@@ -22,6 +22,7 @@ while ((line = Console.ReadLine()) != null)
 		switch (words[0])
 		{
 			case "": continue;
+			case "tap" when rest.StartsWith("notification "): phone.TapNotification(int.Parse(rest.Substring(13))); break;
 			case "tap": phone.Tap(rest); break;
 			case "type":
 				var field = rest.StartsWith("\"") ? rest.Substring(1, rest.IndexOf('"', 1) - 1) : rest.Split(' ')[0];

@@ -81,7 +81,7 @@ namespace Fentadex.Services.Accounts
 			});
 		}
 
-		public static async Task<ProfilePhotoResponse> PostProfileImageAsync(Stream stream, string fileName, Action<HttpProgressEventArgs> onProgress = null)
+		public static async Task<ProfilePhotoResponse> PostProfileImageAsync(Stream stream, string fileName, Action<HttpProgressEventArgs> onProgress = null, System.Threading.CancellationToken cancellationToken = default(System.Threading.CancellationToken))
 		{
 			using (var memoryStream = new MemoryStream())
 			{
@@ -91,7 +91,7 @@ namespace Fentadex.Services.Accounts
 				memoryStream.Seek(0, SeekOrigin.Begin);
 
 				var response = await ApiBase.PostWithStreamAsync<ProfilePhotoResponse>("/api/auth/upload-profile-photo",
-					memoryStream, fileName + ".gz", onProgress);
+					memoryStream, fileName + ".gz", onProgress, cancellationToken);
 
 				return response;
 			}

@@ -66,9 +66,10 @@ namespace Fentadex.Services.Accounts
 
 			try
 			{
-				// The device is unregistered first, while the auth token still exists. If this
-				// throws, nothing local is cleared.
-				await AuthApi.UnregisterDeviceAsync("Ignored");
+				// The device is unregistered first, while the auth token still exists. A failure
+				// (server unreachable, token refused) is reported and the local sign-out goes on,
+				// so the error sink's sign-out does not fail back into itself.
+				try { await AuthApi.UnregisterDeviceAsync("Ignored"); } catch (Exception ex) { AnalyticsFacade.ReportException(ex); }
 
 				ChannelManager.NotifySignOut();
 				AmbientChatModel.NotifySignOut();

@@ -66,6 +66,7 @@ namespace Fentadex.Services.Application
                 }
                 else
                 {
+                    OpenAppStore();
                     taskCompletionSource.TrySetResult(null);
                 }
             }

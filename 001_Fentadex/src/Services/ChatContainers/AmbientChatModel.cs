@@ -30,7 +30,7 @@ namespace Fentadex.Services.ChatContainers
 		private static readonly BadgeCountProvider badgeCountProvider = new BadgeCountProvider();
 
 		private static Boolean initialized;
-		private static Boolean subscribedToEvents;
+		private static IEventAggregator subscribedAggregator;
 
 		public static ObservableSortedList<BindableChatContainer> AmbientModel
 		{
@@ -47,13 +47,13 @@ namespace Fentadex.Services.ChatContainers
 
 		public static async Task InitializeOnceAsync()
 		{
+			SubscribeToEvents();
 			if (initialized)
 			{
 				return;
 			}
 
 			initialized = true;
-			SubscribeToEvents();
 
 			try
 			{
@@ -231,18 +231,18 @@ namespace Fentadex.Services.ChatContainers
 		}
 
 		/// <summary>
-		///     Subscribes once per process; the aggregator outlives sign-outs.
+		///     Subscribes once per aggregator: it outlives sign-outs, but each start of the app (a new
+		///     App in the same process) brings a new one.
 		/// </summary>
 		private static void SubscribeToEvents()
 		{
-			if (subscribedToEvents)
+			var aggregator = ServiceLocator.Current.GetInstance<IEventAggregator>();
+			if (aggregator == subscribedAggregator)
 			{
 				return;
 			}
 
-			subscribedToEvents = true;
-
-			var aggregator = ServiceLocator.Current.GetInstance<IEventAggregator>();
+			subscribedAggregator = aggregator;
 			aggregator.GetEvent<ReceivedChatContainerCreatedEvent>()
 				.Subscribe(e => HandleEvent(() => OnChatContainerCreatedAsync(e.Value)), ThreadOption.UIThread, true, null);
 			aggregator.GetEvent<ReceivedChatContainerUpdatedEvent>()

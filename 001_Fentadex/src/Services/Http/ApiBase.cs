@@ -6,6 +6,7 @@ using System.Net.Http;
 using System.Net.Http.Handlers;
 using System.Net.Http.Headers;
 using System.Text;
+using System.Threading;
 using System.Threading.Tasks;
 using Fentadex.Services.Accounts;
 using Newtonsoft.Json;
@@ -69,7 +70,7 @@ namespace Fentadex.Services.Http
         /// Uploads the stream as the multipart file part "file"; onProgress gets the upload
         /// progress.
         /// </summary>
-        public static async Task<T> PostWithStreamAsync<T>(string path, Stream stream, string fileName, Action<HttpProgressEventArgs> onProgress)
+        public static async Task<T> PostWithStreamAsync<T>(string path, Stream stream, string fileName, Action<HttpProgressEventArgs> onProgress, CancellationToken cancellationToken = default(CancellationToken))
         {
             using (var client = HttpClientFactory.CreateProgressReportingClient(onProgress))
             using (var content = new MultipartFormDataContent())
@@ -77,7 +78,7 @@ namespace Fentadex.Services.Http
                 AddAuthorization(client.DefaultRequestHeaders);
                 content.Add(new StreamContent(stream), "file", fileName);
 
-                using (var response = await client.PostAsync(path, content))
+                using (var response = await client.PostAsync(path, content, cancellationToken))
                 {
                     return await ReadResponseAsync<T>(response);
                 }

@@ -141,10 +141,9 @@ namespace Fentadex.Services.NewsFeed
 
 		public static void NotifySleep ()
 		{
-			// When 10 or fewer views remain, nothing is trimmed and AreMoreAvailable is set to
-			// false.
+			// When 10 or fewer views remain, nothing is trimmed and AreMoreAvailable keeps what
+			// the last load found.
 			if (contexts.Count <= 10) {
-				NewsFeedState.AreMoreAvailable = false;
 				return;
 			}
 
