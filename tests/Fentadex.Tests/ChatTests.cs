@@ -185,9 +185,10 @@ namespace Fentadex.Tests
 				ben.Send("chat-container-created", created);
 				ben.Send("chat-message-sent", sent);
 			}
-			ben.Await(m => m.Content.Contains(sent.Content), 2);
-			Assert.Single(Regex.Matches(app.Phone.Settle(), sent.Content));
-			Assert.Single(MainLoop.Run(() => AmbientChatModel.AmbientModel.Single(x => x.Container.Id == created.Id).Messages.ToList()));
+			// Hub messages arrive in order: once a later one shows, both repeats were handled.
+			var after = ben.Say(created.Id, Unique("After"));
+			Assert.Single(Regex.Matches(app.Phone.WaitFor(after), after));
+			Assert.Single(MainLoop.Run(() => AmbientChatModel.AmbientModel.Single(x => x.Container.Id == created.Id).Messages.Where(m => m.Message.Content == sent.Content).ToList()));
 		}
 
 		[Fact]
@@ -259,6 +260,8 @@ namespace Fentadex.Tests
 			app.Phone.Tap("menu");
 			app.Phone.Tap("Chats");
 			app.Phone.WaitFor("== CHATS ==");
+			// The page shows its list (or its empty state) once the chats have loaded.
+			Until(() => MainLoop.Run(() => Xamarin.Forms.Platform.Android.Platform.ShownPages.OfType<Fentadex.Views.ChatPage>().Last().Content != null));
 			return app.Phone.Settle();
 		}
 

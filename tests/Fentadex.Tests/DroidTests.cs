@@ -80,7 +80,7 @@ namespace Fentadex.Tests
             app.SignOut();
             AssertSignInEntries("SignInPage");
             app.Phone.Tap("Activate Account");
-            app.Phone.Settle();
+            app.Phone.WaitFor("== ActivationFlowStep01Page ==");
             AssertSignInEntries("ActivationFlowStep01Page");
             app.Phone.Back();
             app.Phone.WaitFor("== SignInPage ==");
@@ -108,7 +108,7 @@ namespace Fentadex.Tests
         {
             app.SignIn(User);
             app.Phone.Tap("New");
-            app.Phone.Settle();
+            app.Phone.WaitFor("== COMPOSE POST ==");
             var editor = Shown().OfType<ExtendedEditor>().Single();
             var renderer = Native<ExtendedEditorRenderer>(editor);
             AssertBorder(renderer, Hex("#EAE7E7"), 2, 6);

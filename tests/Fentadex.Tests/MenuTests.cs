@@ -18,6 +18,7 @@ using Fentadex.Services.Channels;
 using Fentadex.Services.ChatContainers;
 using Fentadex.Services.Http;
 using Fentadex.Services.NewsFeed;
+using Fentadex.ViewModels;
 using Fentadex.Views;
 using Microsoft.AspNet.SignalR.Client;
 using Microsoft.AspNet.SignalR.Client.Http;
@@ -135,7 +136,7 @@ namespace Fentadex.Tests
             Phone.Sleep();
             Phone.Photo(path);
             Phone.Resume();
-            Phone.Settle();
+            Until(() => Ui(() => ((ProfilePhotoPageViewModel)Shown.BindingContext).CanModifyPhoto));
             Phone.Tap("Accept");
             Until(() => DialogHost.BusyTitle == "Uploading photo...");
             return DialogHost.Busy;
@@ -167,7 +168,7 @@ namespace Fentadex.Tests
             Assert.Same(shown, Ui(() => Shown));
 
             // s1 is open to everyone; a chat Kira starts arrives unread.
-            Assert.Equal(1, Badge("Surveys"));
+            Until(() => Badge("Surveys") == 1);
             var unread = Badge("Chats");
             KiraWritesToJon("Lunch at noon? " + Guid.NewGuid());
             Until(() => Badge("Chats") == unread + 1);
@@ -229,7 +230,8 @@ namespace Fentadex.Tests
         {
             StartAsJon();
             App.CheckIfShouldRefreshThenReset();
-            Phone.WaitFor("Load more posts");
+            // The feed holds its first page and is not loading.
+            Until(() => Ui(() => Shown is NewsPage news && !news.IsBusy && !((NewsPageViewModel)news.BindingContext).IsInitializing && AmbientNewsFeedModel.AmbientModel.Count >= 10));
             Phone.Tap("Load more posts");
             Until(() => Ui(() => AmbientNewsFeedModel.AmbientModel.Count) > 10);
 
@@ -288,9 +290,8 @@ namespace Fentadex.Tests
             var progress = ChooseAndAccept(path);
             Assert.Equal("Cancel Upload", progress.CancelText);
             Until(() => progress.Cancel());
-            Thread.Sleep(1000);
+            Until(() => DialogHost.Busy == null);
 
-            Assert.Null(DialogHost.Busy);
             Assert.Equal(old, Ui(() => Me.PictureUrl));
             Assert.Equal(onServer, ServerPhotoOfJon());
             File.Delete(path);

@@ -255,7 +255,8 @@ namespace Fentadex.Tests
 			Phone.Sleep();
 			Assert.Equal(10, Feed().Count);
 			Phone.Resume();
-			Phone.WaitFor("button Load more posts\n");
+			Wait(Idle);
+			Assert.Contains("button Load more posts\n", Phone.Describe());
 
 			Assert.Equal(total, LoadAll());
 			Assert.Equal(total, Feed().Select(p => p.Post.PostKey).Distinct().Count());
@@ -276,11 +277,15 @@ namespace Fentadex.Tests
 
 		// ---- helpers ----
 
+		// Signs in and waits for the feed to hold its first page.
 		void SignIn()
 		{
 			app.SignIn(User);
-			Phone.WaitFor("button Load more posts");
+			Wait(() => AmbientNewsFeedModel.AmbientModel.Count >= 10 && Idle());
 		}
+
+		// The news page is neither loading posts nor refreshing on a resume.
+		static bool Idle() => Shown<NewsPage>() is var page && !page.IsBusy && !((NewsPageViewModel)page.BindingContext).IsInitializing;
 
 		static string Me => FentadexApp.CurrentUserProvider.CurrentUser.Id;
 
@@ -308,8 +313,12 @@ namespace Fentadex.Tests
 		// Taps Load more posts until the server has no more; returns the number of posts in the feed.
 		int LoadAll()
 		{
-			while (!Phone.Settle().Contains("button Load more posts (disabled)"))
+			Wait(Idle);
+			while (!Phone.Describe().Contains("button Load more posts (disabled)"))
+			{
 				Phone.Tap("Load more posts");
+				Wait(Idle);
+			}
 			return Feed().Count;
 		}
 
