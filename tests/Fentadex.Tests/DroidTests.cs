@@ -157,6 +157,17 @@ namespace Fentadex.Tests
         }
 
         [Fact]
+        public void SigningInRegistersThisDevicesGcmToken()
+        {
+            using (var sent = new SentRequests())
+            {
+                app.SignIn(User);
+
+                Assert.Matches(@"^POST /api/auth/register-device Platform=gcm&DeviceToken=\w+ -> OK$", sent.WaitFor("/register-device"));
+            }
+        }
+
+        [Fact]
         public void AMessageIntentPostsTheFentadexAlertAndTappingItOpensTheApp()
         {
             app.Phone.Broadcast(Receive, new Dictionary<string, string> { ["message"] = "Fire drill at 3" });

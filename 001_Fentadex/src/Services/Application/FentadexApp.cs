@@ -145,7 +145,7 @@ namespace Fentadex.Services.Application
 
         /// <summary>
         /// Order matters: the startup API call comes first, then terms of service; chat and survey
-        /// models load in parallel after the progress dialog is hidden.
+        /// models load, and this device registers for push, in parallel after the progress dialog is hidden.
         /// </summary>
         private static async Task ExecuteStartupTasksAsync(IProgressDialog progress)
         {
@@ -158,7 +158,8 @@ namespace Fentadex.Services.Application
 
             await Task.WhenAll(
                 InitializeAmbientChatModelStartupTask.RunAsync(),
-                InitializeAmbientSurveyModelStartupTask.RunAsync());
+                InitializeAmbientSurveyModelStartupTask.RunAsync(),
+                DeviceRegistrationStartupTask.RunAsync());
         }
 
         private static void OpenAppStore()
