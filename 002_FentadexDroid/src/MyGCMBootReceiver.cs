@@ -13,10 +13,11 @@ using Android.Support.V4.Content;
 namespace Fentadex.Droid
 {
 	/// <summary>
-	/// Starts the push service once the phone has finished booting.
+	/// Hands the push service the boot, and GCM's registration results and messages.
 	/// </summary>
 	[BroadcastReceiver]
 	[IntentFilter (new[] { Intent.ActionBootCompleted })]
+	[IntentFilter (new[] { "com.google.android.c2dm.intent.RECEIVE", "com.google.android.c2dm.intent.REGISTRATION" }, Categories = new[] { "@PACKAGE_NAME@" })]
     public class MyGCMBootReceiver : BroadcastReceiver 
 	{
 		public override void OnReceive (Context context, Intent intent)

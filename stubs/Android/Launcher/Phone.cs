@@ -80,12 +80,12 @@ namespace Fentadex.Launcher
 			if (!dialog.Answer(button)) throw new InvalidOperationException("the dialog has no button " + button);
 		}
 
-		// Delivers an intent (action and string extras) to the app's broadcast receiver and waits for its service.
+		// Broadcasts an intent (action and string extras), as the system or GCM would, and waits for the app's service.
 		public void Broadcast(string action, IDictionary<string, string> extras = null)
 		{
 			MainLoop.Run(() =>
 			{
-				var intent = new Intent(action).SetClass(Activity, typeof(MyGCMBootReceiver));
+				var intent = new Intent(action);
 				foreach (var extra in extras ?? new Dictionary<string, string>()) intent.PutExtra(extra.Key, extra.Value);
 				Activity.SendBroadcast(intent);
 			});
