@@ -1,5 +1,5 @@
 // Stands in for Xamarin.Forms.Platform.Android: Forms.Init and ViewInitialized, FormsApplicationActivity,
-// [ExportRenderer], the Entry/Editor renderers and ToAndroid. In place of a screen, the platform keeps for the
+// [ExportRenderer], the Entry/Editor/ListView renderers and ToAndroid. In place of a screen, the platform keeps for the
 // page(s) shown a native view per element (the exported renderer, else a TextView, EditText, Button or View),
 // raising ViewInitialized for each, and sends Appearing/Disappearing as the shown pages change.
 using System;
@@ -193,6 +193,7 @@ namespace Xamarin.Forms.Platform.Android
 
 	public class EntryRenderer : ViewRenderer<Entry, EditText> { }
 	public class EditorRenderer : ViewRenderer<Editor, EditText> { }
+	public class ListViewRenderer : ViewRenderer<ListView, global::Android.Widget.ListView> { }
 
 	public static class ColorExtensions
 	{

@@ -1,6 +1,6 @@
 // Stands in for Mono.Android's Android.Graphics (.Drawables), Android.Views, Android.Widget and notification types
 // (Android.App.Notification*, PendingIntent, Android.Support.V4/V7.App.NotificationCompat) the Droid head uses:
-// plain objects that keep what was set on them.
+// plain objects that keep what was set on them; a view dispatches the drag started on it, a ListView long presses on its rows.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -83,8 +83,43 @@ namespace Android.Views
 		public string ContentDescription { get; set; }
 		public Drawable Background { get; set; }
 		public bool VerticalScrollBarEnabled { get; set; } = true;
+
+		// Drag and drop: the view a drag starts on is the only one its events go to (the stand-in has no window of views).
+		public event EventHandler<DragEventArgs> Drag;
+		bool dragging;
+		public bool StartDrag(Android.Content.ClipData data, DragShadowBuilder shadowBuilder, Java.Lang.Object myLocalState, int flags) => dragging = true;
+
+		// Lets go of the drag at (x, y): a listener that takes it (Started) gets the drop there, then the end.
+		internal void ReleaseDrag(float x, float y)
+		{
+			if (!dragging) return;
+			dragging = false;
+			if (SendDrag(DragAction.Started, x, y)) { SendDrag(DragAction.Drop, x, y); SendDrag(DragAction.Ended, x, y); }
+		}
+
+		bool SendDrag(DragAction action, float x, float y)
+		{
+			var e = new DragEventArgs { Event = new DragEvent { Action = action, X = x, Y = y } };
+			Drag?.Invoke(this, e);
+			return Drag != null && e.Handled;
+		}
+
+		public class DragShadowBuilder : Java.Lang.Object { public DragShadowBuilder(View view) { View = view; } public View View { get; } }
+		public class DragEventArgs : EventArgs { public DragEvent Event { get; internal set; } public bool Handled { get; set; } = true; }
+	}
+
+	public enum DragAction { Started = 1, Drop = 3, Ended = 4 }
+
+	public class DragEvent : Java.Lang.Object
+	{
+		internal float X, Y;
+		public DragAction Action { get; internal set; }
+		public float GetX() => X;
+		public float GetY() => Y;
 	}
 }
+
+namespace Android.Content { public class ClipData : Java.Lang.Object { } }
 
 namespace Android.Widget
 {
@@ -106,6 +141,33 @@ namespace Android.Widget
 	public class EditText : TextView { public EditText() { Background = new Drawable(); } }
 
 	public class Button : TextView { }
+
+	public abstract class AdapterView : Android.Views.View
+	{
+		public class ItemLongClickEventArgs : EventArgs
+		{
+			public bool Handled { get; set; } = true;
+			public Android.Views.View View { get; internal set; }
+			public int Position { get; internal set; }
+		}
+	}
+
+	// Rows lie one under another, RowHeight pixels each, after the header views (the stand-in adds none).
+	public class ListView : AdapterView
+	{
+		const int RowHeight = 150;
+		public event EventHandler<ItemLongClickEventArgs> ItemLongClick;
+		public int HeaderViewsCount => 0;
+		public int PointToPosition(int x, int y) => y < 0 ? -1 : y / RowHeight;
+
+		// A long press on the row at position from; a drag it starts is let go on the place of the row at to.
+		public void PerformDrag(int from, int to)
+		{
+			var e = new ItemLongClickEventArgs { View = new Android.Views.View(), Position = from };
+			ItemLongClick?.Invoke(this, e);
+			if (ItemLongClick != null && e.Handled) ReleaseDrag(0, to * RowHeight + RowHeight / 2);
+		}
+	}
 }
 
 namespace Android.App

@@ -18,6 +18,7 @@ using Xamarin.Forms.Platform.Android;
 using Xunit;
 using AColor = Android.Graphics.Color;
 using Application = Android.App.Application;
+using ListView = Xamarin.Forms.ListView;
 using Button = Xamarin.Forms.Button;
 
 namespace Fentadex.Tests
