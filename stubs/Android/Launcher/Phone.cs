@@ -1,6 +1,6 @@
 // The host side of the stand-in phone: starts Fentadex as Android's launcher would and works its screen as a user
 // would: what is shown, as text (numbered [n] targets, #n list items, dialogs, loading, toasts), tap, type, pick,
-// back, dialog answers, photos the app asks for, broadcasts. Used by the terminal launcher and by the tests.
+// drag, back, dialog answers, photos the app asks for, broadcasts. Used by the terminal launcher and by the tests.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -119,6 +119,15 @@ namespace Fentadex.Launcher
 			Describe();
 			if (index < 0 || index >= items.Count) throw new InvalidOperationException("no list item #" + index);
 			items[index].List.NotifyRowTapped(items[index].Index, items[index].Cell);
+		});
+
+		// A long press on list item from, dragged to item to's place in the same list, on the list's native view.
+		public void Drag(int from, int to) => MainLoop.Run(() =>
+		{
+			Describe();
+			if (from < 0 || to < 0 || from >= items.Count || to >= items.Count || items[from].List != items[to].List) throw new InvalidOperationException("no list items #" + from + " and #" + to + " in one list");
+			var list = (Platform.GetNativeView(items[from].List) as IVisualElementRenderer)?.Control as Android.Widget.ListView ?? throw new InvalidOperationException("list item #" + from + " can't be dragged");
+			list.PerformDrag(list.HeaderViewsCount + items[from].Index, list.HeaderViewsCount + items[to].Index);
 		});
 
 		// A target by its number in the last description, else by StyleId, AutomationId, text or placeholder.

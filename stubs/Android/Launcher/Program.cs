@@ -5,7 +5,7 @@ using System.Linq;
 using Android.OS;
 using Fentadex.Launcher;
 
-const string help = "commands: tap <text|id|n|notification n>, type <field|n> <text> (quote a field with spaces), pick <n>, back, answer <button>, photo [path],\n  sleep, resume, broadcast <boot|registration|receive|action> [key=value ...], quit";
+const string help = "commands: tap <text|id|n|notification n>, type <field|n> <text> (quote a field with spaces), pick <n>, drag <n> <n>, back, answer <button>, photo [path],\n  sleep, resume, broadcast <boot|registration|receive|action> [key=value ...], quit";
 var actions = new System.Collections.Generic.Dictionary<string, string> { ["boot"] = Android.Content.Intent.ActionBootCompleted,
 	["registration"] = "com.google.android.c2dm.intent.REGISTRATION", ["receive"] = "com.google.android.c2dm.intent.RECEIVE" };
 MainLoop.Crashed += e => Console.WriteLine("!! the app crashed: " + e.Message);
@@ -29,6 +29,7 @@ while ((line = Console.ReadLine()) != null)
 				phone.Type(field, rest.Substring(Math.Min(rest.Length, field.Length + (rest.StartsWith("\"") ? 3 : 1))));
 				break;
 			case "pick": phone.Pick(int.Parse(rest.TrimStart('#'))); break;
+			case "drag": var ends = rest.Replace("#", "").Split(' ', StringSplitOptions.RemoveEmptyEntries); phone.Drag(int.Parse(ends[0]), int.Parse(ends[1])); break;
 			case "back": phone.Back(); break;
 			case "answer": phone.Answer(rest); break;
 			case "photo": phone.Photo(rest == "" ? null : rest); break;
