@@ -61,8 +61,12 @@ namespace Fentadex.Tests
             Phone.Type(Number(screen, "slider"), "7");
             Next("Order these benefits");
 
-            // Ordered: a drag ends in ReordableListView.MoveItem.
-            MainLoop.Run(() => Find<ReordableListView>(Platform.ShownPages.OfType<TakeSurveyPage>().Single()).MoveItem(0, 2));
+            // Ordered: a long press drags the first choice (coloured while dragged) to the third place.
+            var first = (ReordableViewCell)MainLoop.Run(() => ((ITemplatedItemsView<Cell>)Find<ReordableListView>(Platform.ShownPages.OfType<TakeSurveyPage>().Single())).TemplatedItems[0]);
+            var dragging = new List<bool>();
+            first.PropertyChanged += (s, e) => { if (e.PropertyName == nameof(first.IsDragging)) dragging.Add(first.IsDragging); };
+            Phone.Drag(0, 2);
+            Assert.Equal(new[] { true, false }, dragging);
             Assert.Matches(@"#0 Training.*\n#1 Gym.*\n#2 Flexible hours", Phone.Describe());
             Next("How do you usually get to work?");
 
