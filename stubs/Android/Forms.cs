@@ -137,6 +137,9 @@ namespace Xamarin.Forms.Platform.Android
 					var renderer = (IVisualElementRenderer)Activator.CreateInstance(rendererType);
 					renderer.SetElement(visual);
 					views.Add(visual, (AView)renderer);
+					// No layout pass runs: a renderer is laid out across the screen at the height its element asks for.
+					var metrics = global::Android.App.Application.Context.Resources.DisplayMetrics;
+					((AView)renderer).Layout(0, 0, metrics.WidthPixels, (int)(Math.Max(0, visual.HeightRequest) * metrics.Density));
 					nativeView = renderer.Control ?? (AView)renderer;
 				}
 				else

@@ -1,6 +1,6 @@
 // Stands in for Mono.Android's Android.Graphics (.Drawables), Android.Views, Android.Widget and notification types
 // (Android.App.Notification*, PendingIntent, Android.Support.V4/V7.App.NotificationCompat) the Droid head uses:
-// plain objects that keep what was set on them.
+// plain objects that keep what was set on them; a canvas keeps what is drawn on it as text.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -39,6 +39,20 @@ namespace Android.Graphics
 	public class PorterDuff { public enum Mode { Clear, Src, Dst, SrcOver, DstOver, SrcIn, DstIn } }
 
 	public class Bitmap : Java.Lang.Object { public string Source { get; internal set; } public byte[] Data { get; internal set; } }
+
+	public class Paint : Java.Lang.Object
+	{
+		public Color Color { get; set; }
+		public float TextSize { get; set; }
+	}
+
+	// Draws as text: one line a call, in the order drawn.
+	public class Canvas : Java.Lang.Object
+	{
+		public List<string> Drawn { get; } = new List<string>();
+		public void DrawRect(float left, float top, float right, float bottom, Paint paint) => Drawn.Add("rect " + left + "," + top + " " + right + "," + bottom + " " + paint.Color);
+		public void DrawText(string text, float x, float y, Paint paint) => Drawn.Add("text " + x + "," + y + " " + text);
+	}
 
 	public static class BitmapFactory
 	{
@@ -83,6 +97,23 @@ namespace Android.Views
 		public string ContentDescription { get; set; }
 		public Drawable Background { get; set; }
 		public bool VerticalScrollBarEnabled { get; set; } = true;
+
+		// A view draws only once it says it will; it draws again, at once, when laid out or invalidated.
+		bool willNotDraw = true;
+		public int Width { get; private set; }
+		public int Height { get; private set; }
+		// What the view drew last, if it draws.
+		public Canvas Drawing { get; private set; }
+		public void SetWillNotDraw(bool willNotDraw) => this.willNotDraw = willNotDraw;
+		public void Layout(int l, int t, int r, int b) { Width = r - l; Height = b - t; Invalidate(); }
+		protected virtual void OnDraw(Canvas canvas) { }
+		public void Invalidate()
+		{
+			if (willNotDraw) return;
+			var canvas = new Canvas();
+			OnDraw(canvas);
+			Drawing = canvas;
+		}
 	}
 }
 

@@ -220,6 +220,11 @@ namespace Fentadex.Launcher
 					indent += "    ";
 					inTarget = true;
 					break;
+				// A view that draws itself shows what it drew.
+				case View view when Platform.GetNativeView(view)?.Drawing is Android.Graphics.Canvas canvas:
+					Line("(" + view.GetType().Name + ")");
+					foreach (var drawn in canvas.Drawn) Line("    " + drawn);
+					return;
 				case Label l: if (!inTarget && Text(l) != "") Line(Text(l)); return;
 				case ActivityIndicator a: if (a.IsRunning) Line("(loading)"); return;
 			}
