@@ -154,36 +154,34 @@ namespace Fentadex.Tests
 		}
 
 		[Fact]
-		public void QuickPollVoteShowsTheResultsAndAnAnsweredPollShowsThemAgain()
+		public void QuickPollResultsShowAfterAVoteOnThePollAndInTheFeedWithEveryVoteCounted()
 		{
-			SignIn();
-			LoadAll();
-			Phone.Tap("Summer party");
-			Assert.Contains("button SUBMIT YOUR VOTE (disabled)", Phone.WaitFor("== QUICK POLL =="));
-			Phone.Tap("By the lake");
-			Phone.Tap("In the city park");
-			var poll = MainLoop.Run(() => ((QuickPollDetailsPageViewModel)Shown<QuickPollDetailsPage>().BindingContext).Model.Post.QuickPoll);
-			Assert.Equal(new[] { "q2" }, poll.Definition.Choices.Where(c => c.IsSelected).Select(c => c.Id));
-			Phone.Tap("SUBMIT YOUR VOTE");
-
-			Wait(() => poll.HasUserResponded);
-			Assert.DoesNotContain("By the lake", Phone.Settle());
-			Assert.Equal(2, poll.Results.CountsByChoiceId["q2"]);
-			Assert.True(ServerPost("p03").QuickPoll.HasUserResponded);
-			Phone.Back();
-
-			SignIn();
-			LoadAll();
-			Phone.Tap("Summer party");
-			var screen = Phone.WaitFor("== QUICK POLL ==");
-			Assert.DoesNotContain("SUBMIT YOUR VOTE", screen);
-			MainLoop.Run(() =>
+			// Seeded: two votes for By the lake, one for In the city park.
+			foreach (var (user, choice, results) in new[] { (User, "In the city park", new[] { "By the lake: 2 (50%)", "In the city park: 2 (50%)", "On a boat: 0 (0%)" }),
+				("alice@northwind.example", "On a boat", new[] { "By the lake: 2 (40%)", "In the city park: 2 (40%)", "On a boat: 1 (20%)" }) })
 			{
-				var chart = All(Shown<QuickPollDetailsPage>()).OfType<QuickPollChart>().Single();
-				Assert.True(chart.IsVisible);
-				Assert.Equal(2, chart.Context.Results.CountsByChoiceId["q2"]);
-			});
-			Phone.Back();
+				app.SignIn(user);
+				Phone.WaitFor("button Load more posts");
+				LoadAll();
+				Phone.Tap("Summer party");
+				Assert.Contains("button SUBMIT YOUR VOTE (disabled)", Phone.WaitFor("== QUICK POLL =="));
+				// One choice at a time: the last one tapped is the vote.
+				Phone.Tap("By the lake");
+				Phone.Tap(choice);
+				var poll = MainLoop.Run(() => ((QuickPollDetailsPageViewModel)Shown<QuickPollDetailsPage>().BindingContext).Model.Post.QuickPoll);
+				Phone.Tap("SUBMIT YOUR VOTE");
+
+				Wait(() => poll.HasUserResponded);
+				var page = Phone.Describe();
+				Phone.Back();
+				Wait(() => Screen.ShownPages.Last() is NewsPage);
+				var feed = Phone.Describe();
+				Assert.All(results, r => { Assert.Contains(r, page); Assert.Contains(r, feed); });
+			}
+			// Who voted before sees the results on signing in.
+			SignIn();
+			LoadAll();
+			Phone.WaitFor("On a boat: 1 (20%)");
 		}
 
 		[Fact]
