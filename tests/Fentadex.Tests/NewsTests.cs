@@ -160,8 +160,7 @@ namespace Fentadex.Tests
 			foreach (var (user, choice, results) in new[] { (User, "In the city park", new[] { "By the lake: 2 (50%)", "In the city park: 2 (50%)", "On a boat: 0 (0%)" }),
 				("alice@northwind.example", "On a boat", new[] { "By the lake: 2 (40%)", "In the city park: 2 (40%)", "On a boat: 1 (20%)" }) })
 			{
-				app.SignIn(user);
-				Phone.WaitFor("button Load more posts");
+				SignIn(user);
 				LoadAll();
 				Phone.Tap("Summer party");
 				Assert.Contains("button SUBMIT YOUR VOTE (disabled)", Phone.WaitFor("== QUICK POLL =="));
@@ -276,9 +275,9 @@ namespace Fentadex.Tests
 		// ---- helpers ----
 
 		// Signs in and waits for the feed to hold its first page.
-		void SignIn()
+		void SignIn(string user = User)
 		{
-			app.SignIn(User);
+			app.SignIn(user);
 			Wait(() => AmbientNewsFeedModel.AmbientModel.Count >= 10 && Idle());
 		}
 
