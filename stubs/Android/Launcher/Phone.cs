@@ -45,14 +45,16 @@ namespace Fentadex.Launcher
 			Activity.PerformCreate(null);
 		});
 
-		// Tapping a posted notification sends its pending intent.
+		// Tapping a posted notification sends its pending intent; the running activity is stopped first, as on leaving it.
 		public void TapNotification(int id)
 		{
 			var notifications = (NotificationManager)Android.App.Application.Context.GetSystemService(Context.NotificationService);
 			Notification n;
 			lock (notifications.Posted)
 				if (!notifications.Posted.TryGetValue(id, out n)) throw new InvalidOperationException("no notification " + id);
+			if (!Asleep) Sleep();
 			Open(n.ContentIntent.Intent);
+			Asleep = false;
 		}
 
 		// Whether the app is in the background (stopped, as on leaving it).
