@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Linq;
 using Fentadex.Launcher;
 using Xunit;
 
@@ -61,7 +62,8 @@ namespace Fentadex.Tests
                 return;
             Phone.Tap("menu");
             Phone.Tap("Log out");
-            Phone.Answer(Acr.UserDialogs.DialogHost.Current.Buttons[0]);
+            // The sign-out question itself, also when another dialog is still open behind it.
+            Acr.UserDialogs.DialogHost.Pending.Last(d => d.Title == "Sign out").Answer("Yes");
             Phone.WaitFor("== SignInPage ==", 30000);
         }
 
