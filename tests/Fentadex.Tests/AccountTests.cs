@@ -134,6 +134,7 @@ namespace Fentadex.Tests
             Until(() => ServerSaid("registered gcm device hugo-phone of Hugo Hill"));
             Until(() => Me != null && CachedUsers() > 0);
             SettingsStore.SerializeToSettings(SettingsStoreKeys.ActivationFlowCompleted, true);
+            app.WaitForStartUp();
 
             app.Phone.Tap("menu");
             app.Phone.Tap("Log out");

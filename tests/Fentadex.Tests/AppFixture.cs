@@ -1,7 +1,9 @@
 using System;
 using System.IO;
 using System.Linq;
+using Android.OS;
 using Fentadex.Launcher;
+using Fentadex.Services.Application;
 using Xunit;
 
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
@@ -55,11 +57,15 @@ namespace Fentadex.Tests
             Phone.Settle();
         }
 
+        /// <summary>Waits for the session's start-up to end: signed out during it, it would fail behind the next sign-in.</summary>
+        public void WaitForStartUp() => MainLoop.InvokeAsync(() => FentadexApp.StartUpOnceAsync()).ContinueWith(t => t.Exception).Wait(30000);
+
         /// <summary>Signs out through the menu when the app shows the signed-in pages.</summary>
         public void SignOut()
         {
             if (Phone.Settle().Contains("== SignInPage =="))
                 return;
+            WaitForStartUp();
             Phone.Tap("menu");
             Phone.Tap("Log out");
             // The sign-out question itself, also when another dialog is still open behind it.

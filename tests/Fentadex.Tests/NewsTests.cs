@@ -79,14 +79,13 @@ namespace Fentadex.Tests
 			Phone.Tap(Target(Phone.Settle(), "LIKE", "The coffee machine"));
 			Wait(() => post.HasUserLiked && post.Post.NumberOfLikes == count + 1);
 			Assert.Contains((count + 1) + " Likes", Phone.Settle());
-			Assert.Contains(ServerPost("p11").Likes, l => l.LikerUserId == Me);
+			Until(() => ServerPost("p11").Likes.Any(l => l.LikerUserId == Me));
 
 			Phone.Tap("The coffee machine");
 			Phone.WaitFor("== POST ==");
 			Phone.Tap(Target(Phone.Settle(), "LIKE"));
 			Wait(() => !post.HasUserLiked && post.Post.NumberOfLikes == count);
-			Phone.Settle();
-			Assert.DoesNotContain(ServerPost("p11").Likes, l => l.LikerUserId == Me);
+			Until(() => ServerPost("p11").Likes.All(l => l.LikerUserId != Me));
 			Phone.Back();
 		}
 
@@ -130,6 +129,7 @@ namespace Fentadex.Tests
 			Phone.Tap("POST");
 
 			Phone.WaitFor("INES ITO Just now " + text);
+			Until(() => ServerPost("p10").Comments.Any(c => c.ContentWithMarkup == text));
 			var comments = ServerPost("p10").Comments;
 			Assert.Equal(before + 1, comments.Count);
 			Assert.Equal(text, comments.Last().ContentWithMarkup);
@@ -297,10 +297,13 @@ namespace Fentadex.Tests
 
 		static Post ServerPost(string key) => ServerPosts().Single(p => p.PostKey == key);
 
-		static void Wait(Func<bool> condition, int timeoutMs = 10000)
+		static void Wait(Func<bool> condition, int timeoutMs = 10000) => Until(() => MainLoop.Run(condition), timeoutMs);
+
+		// Waits off the main thread, as for the server's state: the app shows likes and comments before it sends them.
+		static void Until(Func<bool> condition, int timeoutMs = 10000)
 		{
 			var end = DateTime.UtcNow.AddMilliseconds(timeoutMs);
-			while (!MainLoop.Run(condition))
+			while (!condition())
 			{
 				Assert.True(DateTime.UtcNow < end, "timed out");
 				Thread.Sleep(50);
