@@ -230,8 +230,7 @@ namespace Fentadex.Tests
         {
             StartAsJon();
             App.CheckIfShouldRefreshThenReset();
-            // The feed holds its first page and is not loading.
-            Until(() => Ui(() => Shown is NewsPage news && !news.IsBusy && !((NewsPageViewModel)news.BindingContext).IsInitializing && AmbientNewsFeedModel.AmbientModel.Count >= 10));
+            Until(() => Ui(NewsTests.FirstPageShown));
             Phone.Tap("Load more posts");
             Until(() => Ui(() => AmbientNewsFeedModel.AmbientModel.Count) > 10);
 

@@ -278,11 +278,14 @@ namespace Fentadex.Tests
 		void SignIn(string user = User)
 		{
 			app.SignIn(user);
-			Wait(() => AmbientNewsFeedModel.AmbientModel.Count >= 10 && Idle());
+			Wait(FirstPageShown);
 		}
 
 		// The news page is neither loading posts nor refreshing on a resume.
 		static bool Idle() => Shown<NewsPage>() is var page && !page.IsBusy && !((NewsPageViewModel)page.BindingContext).IsInitializing;
+
+		// The feed holds its first page and the news page is idle (read on the main thread).
+		internal static bool FirstPageShown() => AmbientNewsFeedModel.AmbientModel.Count >= 10 && Idle();
 
 		static string Me => FentadexApp.CurrentUserProvider.CurrentUser.Id;
 
