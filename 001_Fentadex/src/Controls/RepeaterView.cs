@@ -1,6 +1,8 @@
 using System;
 using System.Collections;
+using System.Collections.Generic;
 using System.Collections.Specialized;
+using System.ComponentModel;
 using System.Windows.Input;
 using Xamarin.Forms;
 
@@ -9,8 +11,10 @@ namespace Fentadex.Controls
     /// <summary>
     /// A StackLayout that shows one view per item of ItemsSource, built from TemplateSelector when
     /// set, otherwise from ItemTemplate, with the item as its binding context. The views are
-    /// rebuilt whenever the source collection changes. Tapping a view runs ItemClickCommand with
-    /// its item.
+    /// rebuilt whenever the source collection changes, except once the view has been shown and is no
+    /// longer in the application's pages (a page left or replaced), so that those views stop
+    /// rebuilding and are not kept alive by a long-lived collection; shown again, they rebuild.
+    /// Tapping a view runs ItemClickCommand with its item.
     /// </summary>
     public class RepeaterView : StackLayout
     {
@@ -27,6 +31,12 @@ namespace Fentadex.Controls
             BindableProperty.Create(nameof(ItemClickCommand), typeof(ICommand), typeof(RepeaterView));
 
         public event EventHandler<ItemCreatedEventArgs> ItemCreated;
+
+        // The elements above this view, each watched for its own parent changing.
+        readonly List<Element> ancestors = new List<Element>();
+        INotifyCollectionChanged followed;
+        bool shown;
+        bool wasShown;
 
         public IEnumerable ItemsSource
         {
@@ -55,17 +65,67 @@ namespace Fentadex.Controls
         static void OnItemsSourceChanged(BindableObject bindable, object oldValue, object newValue)
         {
             var repeater = (RepeaterView)bindable;
-            var oldCollection = oldValue as INotifyCollectionChanged;
-            if (oldCollection != null)
-            {
-                oldCollection.CollectionChanged -= repeater.OnCollectionChanged;
-            }
-            var newCollection = newValue as INotifyCollectionChanged;
-            if (newCollection != null)
-            {
-                newCollection.CollectionChanged += repeater.OnCollectionChanged;
-            }
+            repeater.Follow();
             repeater.Populate();
+        }
+
+        protected override void OnParentSet()
+        {
+            base.OnParentSet();
+            WatchAncestors();
+        }
+
+        void OnAncestorPropertyChanged(object sender, PropertyChangedEventArgs e)
+        {
+            if (e.PropertyName == nameof(Parent))
+            {
+                WatchAncestors();
+            }
+        }
+
+        void WatchAncestors()
+        {
+            foreach (var ancestor in ancestors)
+            {
+                ancestor.PropertyChanged -= OnAncestorPropertyChanged;
+            }
+            ancestors.Clear();
+            shown = false;
+            for (var element = Parent; element != null && !shown; element = element.Parent)
+            {
+                shown = element is Application;
+                if (!shown)
+                {
+                    ancestors.Add(element);
+                    element.PropertyChanged += OnAncestorPropertyChanged;
+                }
+            }
+            wasShown |= shown;
+            if (Follow() && followed != null)
+            {
+                Populate();
+            }
+        }
+
+        // Follows the changes of ItemsSource unless the view was shown and is no longer; returns
+        // whether that changed.
+        bool Follow()
+        {
+            var source = shown || !wasShown ? ItemsSource as INotifyCollectionChanged : null;
+            if (source == followed)
+            {
+                return false;
+            }
+            if (followed != null)
+            {
+                followed.CollectionChanged -= OnCollectionChanged;
+            }
+            followed = source;
+            if (followed != null)
+            {
+                followed.CollectionChanged += OnCollectionChanged;
+            }
+            return true;
         }
 
         void OnCollectionChanged(object sender, NotifyCollectionChangedEventArgs e)
