@@ -37,16 +37,10 @@ namespace Fentadex.Droid
 		    FentadexFonts.Init(Assets);
 
             // Copying StyleId into ContentDescription exposes each element's id to accessibility
-            // tools; views without a StyleId keep their native description.
-            Forms.ViewInitialized += (sender, e) =>
-            {
-                if (e.View.StyleId != null)
-                {
-                    e.NativeView.ContentDescription = e.View.StyleId;
-                }
-
-                FentadexFonts.SetFontFamily(e.View, e.NativeView);
-            };
+            // tools; views without a StyleId keep their native description. The event is static, so
+            // an activity created again replaces the handler instead of adding another.
+            Forms.ViewInitialized -= OnViewInitialized;
+            Forms.ViewInitialized += OnViewInitialized;
 
             // Only links that carry both a non-blank userName and a code mark the flow as opened
             // from a URL; a link missing either, or with only whitespace, starts the app normally.
@@ -65,8 +59,18 @@ namespace Fentadex.Droid
 			// The activation data is set before the App is created, so the shared code can read it
 			// when it starts.
 			LoadApplication(new App());
-		    ActionBar.SetIcon(new ColorDrawable(new Android.Graphics.Color(Android.Resource.Color.Transparent)));
+		    ActionBar.SetIcon(new ColorDrawable(Android.Graphics.Color.Transparent));
 		}
+
+        private static void OnViewInitialized(object sender, ViewInitializedEventArgs e)
+        {
+            if (e.View.StyleId != null)
+            {
+                e.NativeView.ContentDescription = e.View.StyleId;
+            }
+
+            FentadexFonts.SetFontFamily(e.View, e.NativeView);
+        }
 
         private static void SetupXamarinInsights(Context context)
         {

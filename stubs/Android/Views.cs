@@ -16,6 +16,7 @@ namespace Android.Graphics
 	{
 		readonly int argb;
 		public Color(int argb) { this.argb = argb; }
+		public static Color Transparent => new Color(0);
 		public Color(int r, int g, int b, int a) { argb = (a << 24) | (r << 16) | (g << 8) | b; }
 		public byte A => (byte)(argb >> 24);
 		public byte R => (byte)(argb >> 16);

@@ -113,11 +113,11 @@ namespace Fentadex.Tests
             var editor = Shown().OfType<ExtendedEditor>().Single();
             var renderer = Native<ExtendedEditorRenderer>(editor);
             AssertBorder(renderer, Hex("#EAE7E7"), 2, 6);
-            Assert.False(renderer.VerticalScrollBarEnabled);
+            Assert.False(renderer.Control.VerticalScrollBarEnabled);
 
             MainLoop.Run(() => { editor.BorderColor = Color.Red; editor.BorderThickness = 3; editor.CornerRadius = 4.5; editor.IsScrollEnabled = true; });
             AssertBorder(renderer, Hex("#FF0000"), 6, 9);
-            Assert.True(renderer.VerticalScrollBarEnabled);
+            Assert.True(renderer.Control.VerticalScrollBarEnabled);
             app.Phone.Back();
             app.Phone.WaitFor("== NEWS ==");
         }
@@ -202,7 +202,7 @@ namespace Fentadex.Tests
             // The first page's views were given typefaces as it was first shown.
             Assert.All(Shown().OfType<Label>(), l => Assert.NotNull(Native<TextView>(l).Typeface));
             var icon = Assert.IsType<ColorDrawable>(phone.Activity.ActionBar.Icon);
-            Assert.True(icon.Color.A < 2, "icon colour " + icon.Color);
+            Assert.Equal(0, icon.Color.ToArgb());
             phone.Settle();
         }
 
@@ -230,8 +230,8 @@ namespace Fentadex.Tests
             Assert.True(IntentService.Work.IsCompletedSuccessfully);
         }
 
-        // The requests the app sends and their answers, from .NET's HttpClient diagnostics: "METHOD path body -> status".
-        sealed class SentRequests : IObserver<DiagnosticListener>, IObserver<KeyValuePair<string, object>>, IDisposable
+        // The requests the app sends and their answers, from .NET's HttpClient diagnostics: "METHOD path?query body -> status".
+        internal sealed class SentRequests : IObserver<DiagnosticListener>, IObserver<KeyValuePair<string, object>>, IDisposable
         {
             public readonly List<string> All = new List<string>();
             readonly List<IDisposable> subscriptions = new List<IDisposable>();
@@ -250,7 +250,7 @@ namespace Fentadex.Tests
                 var response = e.Value.GetType().GetProperty("Response").GetValue(e.Value) as HttpResponseMessage;
                 var request = response?.RequestMessage;
                 if (request != null)
-                    lock (All) All.Add(request.Method + " " + request.RequestUri.AbsolutePath + " " + request.Content?.ReadAsStringAsync().Result + " -> " + response.StatusCode);
+                    lock (All) All.Add(request.Method + " " + request.RequestUri.PathAndQuery + " " + request.Content?.ReadAsStringAsync().Result + " -> " + response.StatusCode);
             }
 
             public string WaitFor(string part)

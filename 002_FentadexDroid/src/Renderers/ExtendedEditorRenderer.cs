@@ -68,7 +68,7 @@ namespace Fentadex.Droid.Renderers
 
         void UpdateScrollability(ExtendedEditor element)
         {
-            this.VerticalScrollBarEnabled = element.IsScrollEnabled;
+            Control.VerticalScrollBarEnabled = element.IsScrollEnabled;
         }
     }
 }
