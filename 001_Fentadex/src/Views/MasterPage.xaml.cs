@@ -77,7 +77,8 @@ namespace Fentadex.Views
 
             if (navigationPage != null)
             {
-                pageTree = navigationPage.Navigation.ModalStack.Concat(navigationPage.Navigation.NavigationStack);
+                // The current page is the last of the stack; it is notified once, below.
+                pageTree = navigationPage.Navigation.ModalStack.Concat(navigationPage.Navigation.NavigationStack).Where(p => p != navigationPage.CurrentPage);
 
                 foreach (var page in pageTree)
                 {

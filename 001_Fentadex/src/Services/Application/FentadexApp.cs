@@ -23,9 +23,11 @@ namespace Fentadex.Services.Application
         public static async Task StartUpOnceAsync()
         {
             var mustStart = false;
+            TaskCompletionSource<object> completion;
 
             // Only the first caller under the lock creates the completion source and runs startup;
-            // the rest skip straight to awaiting it.
+            // the rest skip straight to awaiting it. Each keeps the one it found, which a sign-out
+            // meanwhile does not take away.
             lock (sync)
             {
                 if (!isStarted)
@@ -34,6 +36,7 @@ namespace Fentadex.Services.Application
                     isStarted = true;
                     mustStart = true;
                 }
+                completion = taskCompletionSource;
             }
 
             if (mustStart)
@@ -49,13 +52,13 @@ namespace Fentadex.Services.Application
                     try
                     {
                         await ExecuteStartupTasksAsync(progress);
-                        taskCompletionSource.TrySetResult(null);
+                        completion.TrySetResult(null);
                     }
                     catch (Exception ex)
                     {
                         // Waiters see the exception through the awaited task, while the handler
                         // also reports it here.
-                        taskCompletionSource.TrySetException(ex);
+                        completion.TrySetException(ex);
 
                         Exceptions.Handle(ex);
                     }
@@ -67,11 +70,11 @@ namespace Fentadex.Services.Application
                 else
                 {
                     OpenAppStore();
-                    taskCompletionSource.TrySetResult(null);
+                    completion.TrySetResult(null);
                 }
             }
 
-            await taskCompletionSource.Task;
+            await completion.Task;
         }
 
         /// <summary>

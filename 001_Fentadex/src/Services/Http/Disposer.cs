@@ -37,8 +37,7 @@ namespace Fentadex.Services.Http
         {
             if (disposable == null) throw new ArgumentNullException("disposable");
 
-            // Stores only into an empty slot; while one is held, a new value is neither kept nor
-            // disposed.
+            // Stores only into an empty slot; while one is held, a new value is refused.
             var original = Interlocked.CompareExchange(ref _disposable, disposable, null);
             if (original == null)
             {
@@ -48,6 +47,10 @@ namespace Fentadex.Services.Http
             if (original == _disposedSentinel)
             {
                 disposable.Dispose();
+            }
+            else
+            {
+                throw new InvalidOperationException("A disposable is already held.");
             }
         }
     }

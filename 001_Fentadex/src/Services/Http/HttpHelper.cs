@@ -19,7 +19,7 @@ namespace Fentadex.Services.Http
             StringBuilder postDataBuilder = new StringBuilder();
             foreach (var pair in postData)
             {
-                if (postDataBuilder.Length > 0)
+                if (postDataBuilder.Length > 0 && !string.IsNullOrEmpty(pair.Value))
                 {
                     postDataBuilder.Append("&");
                 }

@@ -127,9 +127,9 @@ namespace Fentadex.Services.Surveys
 
 			await UpdateResponsesAsync(context);
 			
-			// Drops the survey from the in-memory model only, and the badge count is not
-			// recalculated here.
+			// Drops the survey from the in-memory model only; the badge then counts the rest.
 			RemoveContext(context);
+			CalculateAndSetBadgeCount();
 		}
 
 		/// <summary>
