@@ -1,8 +1,10 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
 using System.Net.Http;
 using System.Net.Http.Json;
+using System.Text.RegularExpressions;
 using System.Threading;
 using Acr.UserDialogs;
 using Android.OS;
@@ -28,7 +30,7 @@ namespace Fentadex.Tests
     public class AccountTests
     {
         const string Carla = "carla@northwind.example", Dan = "dan@northwind.example", Farid = "farid@northwind.example",
-            Hugo = "hugo@northwind.example";
+            Hugo = "hugo@northwind.example", Eva = "eva@northwind.example";
         readonly AppFixture app;
 
         public AccountTests(AppFixture app)
@@ -275,6 +277,32 @@ namespace Fentadex.Tests
             finally
             {
                 PublishVersion(10, false);
+            }
+        }
+
+        [Fact]
+        public void AResumeAsksForTheUsersChangedSinceTheLastSyncInTheSameWordsOnAPhoneOfAnyLanguage()
+        {
+            app.SignIn(Eva);
+            app.WaitForStartUp();
+            App.CheckIfShouldRefreshThenReset();
+            app.Phone.Sleep();
+            var lastSync = SettingsStore.DeserializeFromSettings<DateTimeOffset>("Fentadex.LastUserSyncTimestamp");
+            Assert.NotEqual(DateTimeOffset.MinValue, lastSync);
+            CultureInfo.DefaultThreadCurrentCulture = new CultureInfo("de-DE");
+            try
+            {
+                using (var sent = new DroidTests.SentRequests())
+                {
+                    app.Phone.Resume();
+                    var query = Regex.Match(sent.WaitFor("/api/mobile/start-up"), @"lastUserSyncTimestamp=(\S*)").Groups[1].Value;
+                    Assert.Equal(lastSync, DateTimeOffset.Parse(Uri.UnescapeDataString(query), CultureInfo.InvariantCulture));
+                }
+                Until(() => !app.Phone.Describe().Contains("(loading)"));
+            }
+            finally
+            {
+                CultureInfo.DefaultThreadCurrentCulture = null;
             }
         }
 

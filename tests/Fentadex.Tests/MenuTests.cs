@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using System.Net.Http;
@@ -116,6 +117,14 @@ namespace Fentadex.Tests
             }).Wait();
         }
 
+        // The usage events the app reports (AnalyticsFacade writes them to the debug output).
+        sealed class Tracked : TraceListener
+        {
+            public readonly List<string> Events = new List<string>();
+            public override void Write(string message) { }
+            public override void WriteLine(string message) { lock (Events) Events.Add(message); }
+        }
+
         static string NewImage(int bytes)
         {
             var path = Path.Combine(Path.GetTempPath(), "fentadex-photo-" + Guid.NewGuid() + ".jpg");
@@ -194,8 +203,17 @@ namespace Fentadex.Tests
             Phone.Tap(TargetOf("switch"));
             Phone.Type(TargetOf("editor"), text);
             Assert.Contains("Submit as Jon Jones", Phone.Settle());
-            Phone.Tap("Post");
-            Assert.Contains("[2] button START", Phone.WaitFor("toast: Suggestion sent!"));
+            var tracked = new Tracked();
+            Trace.Listeners.Add(tracked);
+            try
+            {
+                Phone.Tap("Post");
+                Assert.Contains("[2] button START", Phone.WaitFor("toast: Suggestion sent!"));
+            }
+            finally { Trace.Listeners.Remove(tracked); }
+            // Sent, so leaving the page is no cancelled draft.
+            Assert.Contains(tracked.Events, e => e.StartsWith("Track: Compose suggestion sent"));
+            Assert.DoesNotContain(tracked.Events, e => e.Contains("cancelled without sending"));
 
             var kept = JArray.Parse(Call(Jon, HttpMethod.Get, "/api/chat-containers")).Single(c => (string)c["LastMessage"]?["Message"]["Content"] == text);
             Assert.Equal((int)ChatContainerType.Suggestion, (int)kept["Container"]["Type"]);

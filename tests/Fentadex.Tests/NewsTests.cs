@@ -202,7 +202,9 @@ namespace Fentadex.Tests
 			var busy = new List<string>();
 			Action changed = () => { lock (busy) busy.Add(DialogHost.BusyTitle); };
 			DialogHost.Changed += changed;
-			try { Phone.Tap("Post"); Phone.WaitFor("== NEWS =="); }
+			// A quick double tap: the second finds the post already being sent.
+			var post = Target(Phone.Settle(), "toolbar Post");
+			try { Phone.Tap(post); Phone.Tap(post); Phone.WaitFor("== NEWS =="); }
 			finally { DialogHost.Changed -= changed; }
 
 			Phone.WaitFor(text);
@@ -211,6 +213,16 @@ namespace Fentadex.Tests
 			var stored = ServerPosts().Single(p => p.ContentWithMarkup == text);
 			Assert.Equal(Me, stored.PublishingUser.Id);
 			Assert.Single(stored.ImageFileNames);
+
+			// Shown again from the menu, the feed is built anew from the posts it holds, newest first.
+			var shown = MainLoop.Run(() => Shown<NewsPage>());
+			foreach (var section in new[] { "Chat", "News" })
+			{
+				Phone.Tap("menu");
+				Phone.Tap(section);
+			}
+			Wait(() => Screen.ShownPages.LastOrDefault() is NewsPage page && page != shown && Idle());
+			Assert.Equal(text, Feed()[0].Post.ContentWithMarkup);
 		}
 
 		[Fact]

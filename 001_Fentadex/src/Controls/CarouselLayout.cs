@@ -150,6 +150,7 @@ namespace Fentadex.Controls
 			var content = CreateContent (item);
 			content.BindingContext = item;
 			Content = content;
+			SelectedItem = item;
 			SelectedView = content;
 		}
 

@@ -75,8 +75,9 @@ namespace Fentadex.Controls
 
             var number = e.NewTextValue.Trim();
 
-            number = StringWithoutPrefix(number, Prefix); // 0813
+            // Digits first, so a prefix whose digits Format has split with literals is still found.
             number = StringWithOnlyDigits(number); // nx123p400v0 --> 123400
+            number = StringWithoutPrefix(number, StringWithOnlyDigits(Prefix)); // 0813
             // Set before the empty check, so clearing the digits still updates the bound value to
             // just Prefix.
             StringWithoutFormat = Prefix + number;

@@ -326,6 +326,9 @@ namespace Fentadex.ViewModels
 
         private async Task ExecuteSubmitPost()
         {
+            // Busy until the post is created or has failed, so a second tap submits nothing.
+            this.IsBusy = true;
+
             // The stream stays open until the post is created; with no photo it is null and only
             // text is posted.
             using (var postMediaBytes = this.Photo != null ? this.Photo.GetStream() : null)
@@ -461,10 +464,12 @@ namespace Fentadex.ViewModels
                 }
             }
 
-            // A bare "@" leaves an empty term, which shows no suggestions.
+            // A bare "@" or plain text leaves an empty term, which clears the suggestions.
             if (string.IsNullOrWhiteSpace(term))
             {
                 currentCursor = null;
+                matchedUsers.Clear();
+                OnPropertyChanged(()=>AreMatchesVisible);
                 return;
             }
 

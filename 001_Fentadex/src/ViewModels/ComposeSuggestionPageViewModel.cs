@@ -96,8 +96,8 @@ namespace Fentadex.ViewModels
 
         public void OnNavigatedFrom(NavigationParameters parameters)
         {
-            // Null means nothing was ever typed. A draft that was typed and then cleared to empty
-            // or whitespace still counts as cancelled.
+            // Null means nothing was ever typed, or it was sent. A draft that was typed and then
+            // cleared to empty or whitespace still counts as cancelled.
             if (Message != null)
             {
                 AnalyticsFacade.Track("Compose suggestion cancelled without sending", new Dictionary<string, string>
@@ -109,6 +109,7 @@ namespace Fentadex.ViewModels
 
         private async Task ExecuteSendCommand()
         {
+            IsBusy = true;
             UserDialogs.Instance.ShowLoading("Completing suggestion...");
 
             // Both the post and the reload must succeed before the suggestion is reported as sent.
@@ -122,6 +123,7 @@ namespace Fentadex.ViewModels
             catch (Exception exc)
             {
                 UserDialogs.Instance.HideLoading();
+                IsBusy = false;
                 Exceptions.Handle(exc);
                 return;
             }
@@ -135,6 +137,8 @@ namespace Fentadex.ViewModels
             UserDialogs.Instance.HideLoading();
             UserDialogs.Instance.ShowSuccess("Suggestion sent!", 2000);
 
+            // Sent, so leaving the page is no cancelled draft.
+            Message = null;
             navigationService.GoBack(false, true);
         }
 

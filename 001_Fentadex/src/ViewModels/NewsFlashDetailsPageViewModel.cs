@@ -191,7 +191,8 @@ namespace Fentadex.ViewModels
             }
             catch (Exception ex)
             {
-                // The cleared text is not restored here, so a failed send leaves the box empty.
+                // The text pops back in, so a failed send loses nothing the user typed.
+                this.CommentText = commentText;
                 Exceptions.Handle(ex);
             }
         }

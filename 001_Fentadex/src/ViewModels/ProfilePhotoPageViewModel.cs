@@ -179,6 +179,8 @@ namespace Fentadex.ViewModels
 
     private async Task ExecuteAcceptPhoto()
     {
+      // Busy until the upload ends, so a second tap starts no second upload.
+      this.IsBusy = true;
       using (var progressDialog = UserDialogs.Instance.Progress("Uploading photo...", null, "Cancel"))
       {
         // The handler also marshals to the main thread, so the dialog is updated there whatever
@@ -205,7 +207,10 @@ namespace Fentadex.ViewModels
             // Reached only when the upload completes and returns a response.
             this.CurrentUser.PictureUrl = profilePhotoResponse.PhotoUrl;
          }
-          catch { }
+          // A cancelled upload is the user's own choice; any other failure is reported.
+          catch (OperationCanceledException) { }
+          catch (Exception exception) { Exceptions.Handle(exception); }
+          finally { this.IsBusy = false; }
         }
       }
     }

@@ -1,3 +1,4 @@
+using System.Threading.Tasks;
 using Acr.UserDialogs;
 using Prism.Services;
 using Fentadex.Helpers;
@@ -25,7 +26,16 @@ namespace Fentadex.Views
 
             userID = SettingsImplementation.UserID;
             _userDialog.ShowLoading ("Loading");
-            _serviceManager.GetTestDetail().ContinueWith (task => OnTestRetrieved (task.Result));
+            // Continued on the UI thread; a failed or cancelled call hides the spinner and is reported.
+            _serviceManager.GetTestDetail().ContinueWith (task => {
+                if (task.Status == TaskStatus.RanToCompletion) OnTestRetrieved (task.Result); else OnFailed (task);
+            }, TaskScheduler.FromCurrentSynchronizationContext ());
+        }
+
+        private void OnFailed (Task task)
+        {
+            _userDialog.HideLoading ();
+            Exceptions.Handle (task.Exception?.InnerException ?? new TaskCanceledException (task));
         }
 
         private void OnTestRetrieved (Test test)
@@ -44,7 +54,9 @@ namespace Fentadex.Views
         void Handle_CompleteTest_Tapped (object sender, System.EventArgs e)
         {
             _userDialog.ShowLoading ("Please wait");
-            _serviceManager.CompleteUserTest (userPassTest).ContinueWith ((task) => OnCompleteUserTest (task.Result));
+            _serviceManager.CompleteUserTest (userPassTest).ContinueWith ((task) => {
+                if (task.Status == TaskStatus.RanToCompletion) OnCompleteUserTest (task.Result); else OnFailed (task);
+            }, TaskScheduler.FromCurrentSynchronizationContext ());
         }
 
         void OnCompleteUserTest (User user)

@@ -13,17 +13,19 @@ namespace Fentadex.Services.Application
             // Stays MinValue if the settings read yields a default, asking the server for a full
             // user list.
             var lastUserSyncTimestamp = DateTimeOffset.MinValue;
+            // Taken before the request, so changes made while it runs are asked for again next time.
+            var userSyncTimestamp = DateTimeOffset.UtcNow;
             SettingsStore.DoMultiStepOperation(() =>
             {
                 lastUserSyncTimestamp = SettingsStore.DeserializeFromSettings<DateTimeOffset>("Fentadex.LastUserSyncTimestamp");
-                // The new timestamp is saved before the request; if the call fails, the next start
-                // asks only for changes since this attempt.
-                SettingsStore.SerializeToSettings("Fentadex.LastUserSyncTimestamp", DateTimeOffset.UtcNow);
             });
 
             StartupDataViewModel startupData = await MobileApi.StartupAsync(lastUserSyncTimestamp);
 
             await UsersManager.UpdateCachedUsers(startupData.Users);
+            // Saved only once the users are cached; if the call fails, the next start asks for the
+            // same changes again.
+            SettingsStore.SerializeToSettings("Fentadex.LastUserSyncTimestamp", userSyncTimestamp);
             // Set after the user cache update, so the profile is in place before channel
             // subscription starts.
             FentadexApp.CurrentUserProvider.CurrentUser = startupData.Profile;

@@ -11,9 +11,9 @@ namespace Fentadex.Services.Application
 	{
 		public static Task<StartupDataViewModel> StartupAsync (DateTimeOffset? lastUserSyncTimestamp)
 		{
-			// Nullable ToString uses the current culture, so the format sent depends on device
-			// settings; no value sends an empty parameter.
-			var timestamp = !lastUserSyncTimestamp.HasValue ? string.Empty : lastUserSyncTimestamp.ToString ();
+			// Sent as an invariant round-trip (ISO 8601) text, whatever the device's culture; no
+			// value sends an empty parameter.
+			var timestamp = !lastUserSyncTimestamp.HasValue ? string.Empty : lastUserSyncTimestamp.Value.ToString ("o", CultureInfo.InvariantCulture);
 			// Escaping keeps '+', ':' and spaces in the offset string from corrupting the query.
 			timestamp = Uri.EscapeDataString (timestamp);
 			var path = string.Format (CultureInfo.InvariantCulture, "/api/mobile/start-up?lastUserSyncTimestamp={0}", timestamp);

@@ -73,13 +73,13 @@ namespace Fentadex.Services.NewsFeed
         public async static Task InitializeOnceAsync()
         {
             // Later calls do not fetch. They rebuild the view list from the cached map after
-            // yielding to the UI.
+            // yielding to the UI, newest post first as the feed shows them.
             if (initialized)
             {
                 await UiYieldingTask;
 
                 contexts.Clear();
-                foreach (var x in contextMap)
+                foreach (var x in contextMap.OrderByDescending(p => p.Value.Post.PublishedOn))
                 {
                     contexts.Add(new NewsSummaryViewModel(x.Value));
                 }

@@ -14,8 +14,8 @@ namespace Fentadex.Services.Users
         public static async Task<MinimumUserInfo[]> AllUsersAsync(DateTimeOffset? since)
         {
             // A null since sends an empty value, asking for users without a modification filter.
-            // The date text follows the current culture.
-            var offset = since?.ToString() ?? String.Empty;
+            // The date is sent as an invariant round-trip (ISO 8601) text.
+            var offset = since?.ToString("o", CultureInfo.InvariantCulture) ?? String.Empty;
             // Escapes the offset so its '+', ':' and spaces survive in the query string.
             offset = Uri.EscapeDataString(offset);
             var url = string.Format(CultureInfo.InvariantCulture, "/api/users?since={0}", offset);
