@@ -26,16 +26,21 @@ namespace Fentadex.Views
 
             userID = SettingsImplementation.UserID;
             _userDialog.ShowLoading ("Loading");
-            // Continued on the UI thread; a failed or cancelled call hides the spinner and is reported.
-            _serviceManager.GetTestDetail().ContinueWith (task => {
-                if (task.Status == TaskStatus.RanToCompletion) OnTestRetrieved (task.Result); else OnFailed (task);
-            }, TaskScheduler.FromCurrentSynchronizationContext ());
+            ContinueOnUiThread (_serviceManager.GetTestDetail(), OnTestRetrieved);
         }
 
-        private void OnFailed (Task task)
+        // The result goes to onResult on the UI thread; a failed or cancelled call hides the
+        // spinner and is reported.
+        private void ContinueOnUiThread<T> (Task<T> call, System.Action<T> onResult)
         {
-            _userDialog.HideLoading ();
-            Exceptions.Handle (task.Exception?.InnerException ?? new TaskCanceledException (task));
+            call.ContinueWith (task => {
+                if (task.Status == TaskStatus.RanToCompletion) {
+                    onResult (task.Result);
+                } else {
+                    _userDialog.HideLoading ();
+                    Exceptions.Handle (task.Exception?.InnerException ?? new TaskCanceledException (task));
+                }
+            }, TaskScheduler.FromCurrentSynchronizationContext ());
         }
 
         private void OnTestRetrieved (Test test)
@@ -54,9 +59,7 @@ namespace Fentadex.Views
         void Handle_CompleteTest_Tapped (object sender, System.EventArgs e)
         {
             _userDialog.ShowLoading ("Please wait");
-            _serviceManager.CompleteUserTest (userPassTest).ContinueWith ((task) => {
-                if (task.Status == TaskStatus.RanToCompletion) OnCompleteUserTest (task.Result); else OnFailed (task);
-            }, TaskScheduler.FromCurrentSynchronizationContext ());
+            ContinueOnUiThread (_serviceManager.CompleteUserTest (userPassTest), OnCompleteUserTest);
         }
 
         void OnCompleteUserTest (User user)

@@ -10,15 +10,10 @@ namespace Fentadex.Services.Application
     {
         public static async Task RunAsync()
         {
-            // Stays MinValue if the settings read yields a default, asking the server for a full
-            // user list.
-            var lastUserSyncTimestamp = DateTimeOffset.MinValue;
+            // MinValue when nothing is stored yet, asking the server for a full user list.
+            var lastUserSyncTimestamp = SettingsStore.DeserializeFromSettings<DateTimeOffset>("Fentadex.LastUserSyncTimestamp");
             // Taken before the request, so changes made while it runs are asked for again next time.
             var userSyncTimestamp = DateTimeOffset.UtcNow;
-            SettingsStore.DoMultiStepOperation(() =>
-            {
-                lastUserSyncTimestamp = SettingsStore.DeserializeFromSettings<DateTimeOffset>("Fentadex.LastUserSyncTimestamp");
-            });
 
             StartupDataViewModel startupData = await MobileApi.StartupAsync(lastUserSyncTimestamp);
 
