@@ -133,12 +133,17 @@ namespace Fentadex
 
             (currentPage as ContentPageBase)?.FocusNearestInput();
 
-            if (isCurrentPage)
+            try
             {
-                await AgreeToTermsOfServiceStartupTask.RunAsync(null);
+                if (isCurrentPage)
+                {
+                    await AgreeToTermsOfServiceStartupTask.RunAsync(null);
+                }
             }
-
-            progressDialog.Hide();
+            finally
+            {
+                progressDialog.Hide();
+            }
 		}
 
 }

@@ -17,8 +17,8 @@ namespace Fentadex.Views
 		public static string ToShortRelativeTime (this DateTimeOffset timestamp)
 		{
 			timestamp = timestamp.ToLocalTime ();
-			// Absolute value below lets future timestamps format the same as past ones.
-			var difference = new TimeSpan (DateTimeOffset.Now.Ticks - timestamp.Ticks);
+			// Duration lets future timestamps format the same as past ones.
+			var difference = new TimeSpan (DateTimeOffset.Now.Ticks - timestamp.Ticks).Duration ();
 			var totalSeconds = Math.Abs (difference.TotalSeconds);
 
 			if (totalSeconds < 60)                      // Under 1m
@@ -52,7 +52,7 @@ namespace Fentadex.Views
 		public static string ToRelativeTime (this DateTimeOffset timestamp)
 		{
 			timestamp = timestamp.ToLocalTime ();
-			var difference = new TimeSpan (DateTimeOffset.Now.Ticks - timestamp.Ticks);
+			var difference = new TimeSpan (DateTimeOffset.Now.Ticks - timestamp.Ticks).Duration ();
 			var totalSeconds = Math.Abs (difference.TotalSeconds);
 
 			if (totalSeconds < 60)                      // Under 1m

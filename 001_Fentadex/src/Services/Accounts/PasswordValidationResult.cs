@@ -15,21 +15,21 @@ namespace Fentadex.Services.Accounts
         /// The length not met.
         /// </summary>
         [SuppressMessage("Microsoft.Naming", "CA1709:IdentifiersShouldBeCasedCorrectly", MessageId = "LengthNotMet")]
-        LengthNotMet = 0, 
+        LengthNotMet = 1, 
 
         /// <summary>
         /// The one nonletterordigit.
         /// </summary>
-        OneNonLetterOrDigitCharacter = 1, 
+        OneNonLetterOrDigitCharacter = 2, 
 
         /// <summary>
         /// The one digit.
         /// </summary>
-        AtLeastOneDigit = 2, 
+        AtLeastOneDigit = 4, 
 
         /// <summary>
         /// The atleastonelowercase.
         /// </summary>
-        AtLeastOneLowercase = 3, 
+        AtLeastOneLowercase = 8, 
     }
 }

@@ -46,8 +46,9 @@ namespace Fentadex.Services.Channels
             var proxy = await HubConnectionFactory.InitializeAsync();
             lock (sync)
             {
-                // Assigning here replaces any earlier handle without disposing it. NotifySignOut
-                // disposes only the latest one.
+                // An earlier handle is disposed before it is replaced, so each message is propagated
+                // once and NotifySignOut disposes the only one.
+                channelMessageSubscription?.Dispose();
                 channelMessageSubscription = proxy.On<ChannelMessage>("OnChannelMessage", ChannelMessagePropagator.PropagateMessage);
             }
             var channelIds = channels.Select(x => x.Id).ToArray();
