@@ -19,7 +19,7 @@ namespace Fentadex.Views
 			timestamp = timestamp.ToLocalTime ();
 			// Duration lets future timestamps format the same as past ones.
 			var difference = new TimeSpan (DateTimeOffset.Now.Ticks - timestamp.Ticks).Duration ();
-			var totalSeconds = Math.Abs (difference.TotalSeconds);
+			var totalSeconds = difference.TotalSeconds;
 
 			if (totalSeconds < 60)                      // Under 1m
 				return "Just now";
@@ -53,7 +53,7 @@ namespace Fentadex.Views
 		{
 			timestamp = timestamp.ToLocalTime ();
 			var difference = new TimeSpan (DateTimeOffset.Now.Ticks - timestamp.Ticks).Duration ();
-			var totalSeconds = Math.Abs (difference.TotalSeconds);
+			var totalSeconds = difference.TotalSeconds;
 
 			if (totalSeconds < 60)                      // Under 1m
 				return "Just now";
