@@ -91,7 +91,6 @@ namespace Fentadex.Droid
 		void HandleMessage (Context context, Intent intent)
 		{
 			var msg = intent.Extras.GetString("message");
-			GC.KeepAlive(msg);
 			var notificationManager = (NotificationManager)context.GetSystemService(Android.Content.Context.NotificationService);
 			var launchIntent = context.PackageManager.GetLaunchIntentForPackage(context.PackageName);
 			// UpdateCurrent with request code 0 reuses one pending intent, so each tap opens the
