@@ -25,7 +25,7 @@ using Xunit;
 
 namespace Fentadex.Tests
 {
-    /// <summary>Issue 6: sign in, sign out, forgot password, activation, activation link, start-up.</summary>
+    /// <summary>Sign in, sign out, forgot password, activation, activation link, start-up.</summary>
     [Collection("app")]
     public class AccountTests
     {

@@ -29,7 +29,7 @@ using Xunit;
 
 namespace Fentadex.Tests
 {
-    /// <summary>Issue 10: the menu, the suggestion box, the profile photo and the app's lifecycle.</summary>
+    /// <summary>The menu, the suggestion box, the profile photo and the app's lifecycle.</summary>
     [Collection("app")]
     public class MenuTests
     {

@@ -23,7 +23,7 @@ using Screen = Xamarin.Forms.Platform.Android.Platform;
 
 namespace Fentadex.Tests
 {
-	/// <summary>The news jobs (issue 7) as ines works them on the phone, checked against the stand-in server.</summary>
+	/// <summary>The news jobs as ines works them on the phone, checked against the stand-in server.</summary>
 	[Collection("app")]
 	public class NewsTests
 	{

@@ -17,7 +17,7 @@ using Xunit;
 
 namespace Fentadex.Tests
 {
-    /// <summary>Issue 3: the app's own service classes against the stand-in server.</summary>
+    /// <summary>The app's own service classes against the stand-in server.</summary>
     [Collection("app")]
     public class ServerTests
     {

@@ -17,7 +17,7 @@ using Xunit;
 namespace Fentadex.Tests
 {
     /// <summary>
-    /// Issue 9: the surveys list and badge, and taking a survey. Eva (u5) gets s1 (every question type) and s2
+    /// The surveys list and badge, and taking a survey. Eva (u5) gets s1 (every question type) and s2
     /// (two single-choice questions) and submits both; liam (u12) only looks at his list (s1, never answered).
     /// </summary>
     [Collection("app")]
