@@ -27,7 +27,7 @@ namespace Fentadex
 		{
 			InitializeComponent();
 			// The dialogs instance is fetched before the bootstrapper runs and kept alive below.
-			IUserDialogs ud = UserDialogs.Instance;
+			IUserDialogs userDialogs = UserDialogs.Instance;
 			var bootstrapper = new Bootstrapper();
 			bootstrapper.Run(this);
 
@@ -47,8 +47,8 @@ namespace Fentadex
 					},
 			};
 
-			// Prevent C# from believing ud is unused.
-			GC.KeepAlive(ud);
+			// Prevent C# from believing userDialogs is unused.
+			GC.KeepAlive(userDialogs);
 		}
 
 		protected override void OnSleep()
@@ -147,9 +147,9 @@ namespace Fentadex
 			{
 				// Returns the flag as it was, then re-arms it to true, so one
 				// PreventRefreshOnResume call suppresses only the next check.
-				bool shouldReset = shouldRefresh; //if we are still loading the app don't refresh the data
+				bool wasRefreshAllowed = shouldRefresh; //if we are still loading the app don't refresh the data
 				shouldRefresh = true;
-				return shouldReset;
+				return wasRefreshAllowed;
 			}
 		}
 

@@ -107,8 +107,8 @@ namespace Fentadex
             Type currentPageType = currentPage.GetType();
             if (resumeAndViewLists.ContainsKey(currentPageType))
             {
-                // Only the first task in the list is told it is the current page, so the terms
-                // check in NavigateAndShowProgress runs once per resume.
+                // Only the first task in the list is told it is the current page, so only that
+                // task's load marks the page busy.
                 var tasks = resumeAndViewLists[currentPageType]
 					.Select((task, index) => task(currentPage, index == 0));
 

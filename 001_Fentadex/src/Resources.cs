@@ -19,7 +19,7 @@ namespace Fentadex
 
         public static class MessageTitles
         {
-            public const string Opps = "Oops";
+            public const string Oops = "Oops";
         }
 
         public static class Buttons

@@ -323,7 +323,7 @@ namespace Fentadex.Tests
             app.Phone.WaitFor("== ActivationFlowStep01Page ==");
             app.Phone.Type("Email or Phone Number", "nobody@northwind.example");
             app.Phone.Tap("NEXT");
-            Assert.Equal(Resources.MessageTitles.Opps, DialogHost.NextAsync(15000).Result.Title);
+            Assert.Equal(Resources.MessageTitles.Oops, DialogHost.NextAsync(15000).Result.Title);
             app.Phone.Answer(Resources.Buttons.OK);
             app.Phone.Back();
             app.Phone.WaitFor("== SignInPage ==");

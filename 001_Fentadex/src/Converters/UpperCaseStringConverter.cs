@@ -23,9 +23,8 @@ namespace Fentadex.Converters
         return string.Empty;
       }
 
-      string str = (string)value;
       // Uses the current culture's casing rules; the culture argument is ignored.
-      return str.ToUpper();
+      return ((string)value).ToUpper();
     }
 
     public object ConvertBack(object value, Type targetType, object parameter, CultureInfo culture)

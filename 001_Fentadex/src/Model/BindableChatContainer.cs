@@ -70,11 +70,10 @@ namespace Fentadex.Model {
           }
         }
 
-        var result = this.Messages.Any(x => {
+        return this.Messages.Any(x => {
           var map = x.Message.GetReadTimestamps();
           return !map.ContainsKey(FentadexApp.CurrentUserProvider.CurrentUser.Id);
         });
-        return result;
       }
     }
 

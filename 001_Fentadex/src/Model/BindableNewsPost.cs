@@ -71,17 +71,13 @@ namespace Fentadex.Model
                 }
                 if (this.Post.Likes.Count <= 10)
                 {
-                    var list = this.Post.Likes.Select(x => x.Liker.GetFullNameOrYou()).ToList<string>();
+                    var list = this.Post.Likes.Select(x => x.Liker.GetFullNameOrYou()).ToList();
                     int index = list.Count - 1;
                     string last = list[index];
                     list.RemoveAt(index);
-                    string str = string.Join(", ", list) + " and " + last;
-                    return str;
+                    return string.Join(", ", list) + " and " + last;
                 }
-                return string.Format(CultureInfo.CurrentUICulture, "{0} Likes", new object[]
-                {
-                    this.Post.NumberOfLikes
-                });
+                return string.Format(CultureInfo.CurrentUICulture, "{0} Likes", this.Post.NumberOfLikes);
             }
         }
 
@@ -94,7 +90,7 @@ namespace Fentadex.Model
             set
             {
                 // Dependent properties are raised only when the Post reference actually changes.
-                if (base.SetProperty<Post>(ref this.post, value, "Post"))
+                if (base.SetProperty(ref this.post, value))
                 {
                     base.OnPropertyChanged("HasUserLiked");
                     base.OnPropertyChanged("LikeList");
@@ -118,8 +114,7 @@ namespace Fentadex.Model
                 var imageName = this.Post?.ImageFileNames?.FirstOrDefault();
                 if (imageName != null)
                 {
-                    var url = UserImagesApi.GetUrlForImageRequest(imageName, ScreenWidth);
-                    return url;
+                    return UserImagesApi.GetUrlForImageRequest(imageName, ScreenWidth);
                 }
                 return null;
             }
@@ -129,13 +124,13 @@ namespace Fentadex.Model
         /// Keeps comments sorted by timestamp after each insert. Always returns true; no property
         /// change is raised.
         /// </summary>
-        public bool AddComment(PostComment context)
+        public bool AddComment(PostComment comment)
         {
-            if (context == null)
+            if (comment == null)
             {
-                throw new ArgumentNullException(nameof(context));
+                throw new ArgumentNullException(nameof(comment));
             }
-            Post.Comments.Add(context);
+            Post.Comments.Add(comment);
             Post.Comments.SortByTimestamp();
             return true;
         }
@@ -176,10 +171,9 @@ namespace Fentadex.Model
         /// </summary>
         public static readonly Lazy<int> ScreenWidthFactory = new Lazy<int>(() =>
         {
-            var s = ServiceLocator.Current.GetInstance<IScreenMeasurer>();
-            var resolution = s.GetSize();
-            int width = Convert.ToInt32(Math.Round(resolution.Width, 0));
-            return width;
+            var screenMeasurer = ServiceLocator.Current.GetInstance<IScreenMeasurer>();
+            var resolution = screenMeasurer.GetSize();
+            return Convert.ToInt32(Math.Round(resolution.Width, 0));
         });
     }
 }

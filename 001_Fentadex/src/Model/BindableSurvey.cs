@@ -83,7 +83,7 @@ namespace Fentadex.Model
 
                 // Definition.Questions has at least one entry here, because completeCount is
                 // nonzero, so the division is safe. Three of four committed gives 75.0.
-                return ((double) completeCount / (double) Definition.Questions.Count) * 100.0;
+                return ((double) completeCount / Definition.Questions.Count) * 100.0;
             }
         }
 

@@ -98,11 +98,11 @@ namespace Fentadex.ViewModels
                     }
                     catch (DuplicateNameException)
                     {
-                        await Acr.UserDialogs.UserDialogs.Instance.AlertAsync(Resources.Messages.DuplicateNameExceptionMessage, Resources.MessageTitles.Opps, Resources.Buttons.OK);
+                        await Acr.UserDialogs.UserDialogs.Instance.AlertAsync(Resources.Messages.DuplicateNameExceptionMessage, Resources.MessageTitles.Oops, Resources.Buttons.OK);
                     }
                     catch (Exception)
                     {
-                        await Acr.UserDialogs.UserDialogs.Instance.AlertAsync(Resources.Messages.ExceptionMessage, Resources.MessageTitles.Opps, Resources.Buttons.OK);
+                        await Acr.UserDialogs.UserDialogs.Instance.AlertAsync(Resources.Messages.ExceptionMessage, Resources.MessageTitles.Oops, Resources.Buttons.OK);
                     }
                 }
             }

@@ -18,7 +18,7 @@ namespace Fentadex.Model.News
         User = 0, 
 
         /// <summary>
-        /// The new sflash.
+        /// The news flash.
         /// </summary>
         [EnumMember]
         NewsFlash = 1, 
