@@ -21,11 +21,11 @@ namespace Fentadex.Services
 			{
 				// The activation flag is read before clearing and written back after, so it
 				// survives sign-out while everything else is wiped.
-				var activationFlowCompleted = DeserializeFromSettings<bool>("Fentadex.ActivationFlowCompleted");
+				var activationFlowCompleted = DeserializeFromSettings<bool>(SettingsStoreKeys.ActivationFlowCompleted);
 
 				Settings.Clear();
 
-				SerializeToSettings("Fentadex.ActivationFlowCompleted", activationFlowCompleted);
+				SerializeToSettings(SettingsStoreKeys.ActivationFlowCompleted, activationFlowCompleted);
 			}
 		}
 

@@ -90,10 +90,8 @@ namespace Fentadex.Services.Accounts
 				// The compressed copy is rewound so the upload reads it from the start.
 				memoryStream.Seek(0, SeekOrigin.Begin);
 
-				var response = await ApiBase.PostWithStreamAsync<ProfilePhotoResponse>("/api/auth/upload-profile-photo",
+				return await ApiBase.PostWithStreamAsync<ProfilePhotoResponse>("/api/auth/upload-profile-photo",
 					memoryStream, fileName + ".gz", onProgress, cancellationToken);
-
-				return response;
 			}
 		}
 

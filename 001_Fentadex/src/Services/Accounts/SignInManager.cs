@@ -20,11 +20,11 @@ namespace Fentadex.Services.Accounts
 		/// </summary>
 		public static AuthenticationStatus GetAuthenticationStatus()
 		{
-			var settings = SettingsStore.DeserializeFromSettings<AuthToken>("Fentadex.AuthToken");
+			var authToken = SettingsStore.DeserializeFromSettings<AuthToken>(SettingsStoreKeys.AuthToken);
 
-			if (settings != null)
+			if (authToken != null)
 			{
-				return settings.IsExpired ? AuthenticationStatus.CanRenewAuthToken : AuthenticationStatus.Authenticated;
+				return authToken.IsExpired ? AuthenticationStatus.CanRenewAuthToken : AuthenticationStatus.Authenticated;
 			}
 			else
 			{
@@ -48,7 +48,7 @@ namespace Fentadex.Services.Accounts
 					return false;
 				}
 
-				SettingsStore.SerializeToSettings("Fentadex.AuthToken", result);
+				SettingsStore.SerializeToSettings(SettingsStoreKeys.AuthToken, result);
 
 				return true;
 			}

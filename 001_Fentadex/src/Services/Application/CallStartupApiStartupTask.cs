@@ -11,7 +11,7 @@ namespace Fentadex.Services.Application
         public static async Task RunAsync()
         {
             // MinValue when nothing is stored yet, asking the server for a full user list.
-            var lastUserSyncTimestamp = SettingsStore.DeserializeFromSettings<DateTimeOffset>("Fentadex.LastUserSyncTimestamp");
+            var lastUserSyncTimestamp = SettingsStore.DeserializeFromSettings<DateTimeOffset>(SettingsStoreKeys.LastUserSyncTimestamp);
             // Taken before the request, so changes made while it runs are asked for again next time.
             var userSyncTimestamp = DateTimeOffset.UtcNow;
 
@@ -20,7 +20,7 @@ namespace Fentadex.Services.Application
             await UsersManager.UpdateCachedUsers(startupData.Users);
             // Saved only once the users are cached; if the call fails, the next start asks for the
             // same changes again.
-            SettingsStore.SerializeToSettings("Fentadex.LastUserSyncTimestamp", userSyncTimestamp);
+            SettingsStore.SerializeToSettings(SettingsStoreKeys.LastUserSyncTimestamp, userSyncTimestamp);
             // Set after the user cache update, so the profile is in place before channel
             // subscription starts.
             FentadexApp.CurrentUserProvider.CurrentUser = startupData.Profile;

@@ -107,7 +107,7 @@ namespace Fentadex.Services.Http
 
         public static void AddAuthorization(HttpRequestHeaders headers)
         {
-            var authToken = SettingsStore.DeserializeFromSettings<AuthToken>("Fentadex.AuthToken");
+            var authToken = SettingsStore.DeserializeFromSettings<AuthToken>(SettingsStoreKeys.AuthToken);
             if (authToken != null)
             {
                 headers.Authorization = new AuthenticationHeaderValue("Bearer", authToken.Token);

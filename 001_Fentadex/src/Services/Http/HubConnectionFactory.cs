@@ -43,7 +43,7 @@ namespace Fentadex.Services.Http
                     HubConnectionFactory.connection = new HubConnection(HttpClientFactory.BaseAddress.ToString(), useDefaultUrl: true);
 
                     // Need to add header after construction
-                    var authToken = SettingsStore.DeserializeFromSettings<AuthToken>("Fentadex.AuthToken");
+                    var authToken = SettingsStore.DeserializeFromSettings<AuthToken>(SettingsStoreKeys.AuthToken);
                     // The token is read once at first initialization; a later token is only picked
                     // up after Teardown.
                     AuthenticationHeaderValue headerValue = new AuthenticationHeaderValue("Bearer", authToken.Token);

@@ -79,9 +79,9 @@ namespace Fentadex.Services.NewsFeed
                 await UiYieldingTask;
 
                 contexts.Clear();
-                foreach (var x in contextMap.OrderByDescending(p => p.Value.Post.PublishedOn))
+                foreach (var entry in contextMap.OrderByDescending(p => p.Value.Post.PublishedOn))
                 {
-                    contexts.Add(new NewsSummaryViewModel(x.Value));
+                    contexts.Add(new NewsSummaryViewModel(entry.Value));
                 }
                 return;
             }
@@ -152,10 +152,10 @@ namespace Fentadex.Services.NewsFeed
 			// This removes from the end of the list until 10 views remain. Removed posts leave
 			// contextMap too, so the boundary is recomputed from the kept posts only.
 			for (var i = contexts.Count - 1; contexts.Count > 10 && i >= 0; i--) {
-				var remove = contexts [i];
-				var k = Tuple.Create (remove.Model.Post.NewsFeedId, remove.Model.Post.PostKey);
+				var removed = contexts [i];
+				var key = Tuple.Create (removed.Model.Post.NewsFeedId, removed.Model.Post.PostKey);
 				contexts.RemoveAt (i);
-				contextMap.Remove (k);
+				contextMap.Remove (key);
 			}
 
 			SetCurrentBoundary ();
@@ -331,12 +331,12 @@ namespace Fentadex.Services.NewsFeed
 				// goes into contextMap either way, and InitializeOnceAsync rebuilds the views from
 				// the map later.
 				if (badgeCountProvider.IsActivated) {
-					var vietnameseItDontCare = new NewsSummaryViewModel (bindable);
+					var summary = new NewsSummaryViewModel (bindable);
 
 					if (addAtEnd)
-						contexts.Add (vietnameseItDontCare);
+						contexts.Add (summary);
 					else
-						contexts.Insert (0, vietnameseItDontCare);
+						contexts.Insert (0, summary);
 				}
 			}
 		}

@@ -19,8 +19,7 @@ namespace Fentadex.Services.Users
             // Escapes the offset so its '+', ':' and spaces survive in the query string.
             offset = Uri.EscapeDataString(offset);
             var url = string.Format(CultureInfo.InvariantCulture, "/api/users?since={0}", offset);
-            var response = await ApiBase.GetResponseAsync<MinimumUserInfo[]>(url);
-            return response;
+            return await ApiBase.GetResponseAsync<MinimumUserInfo[]>(url);
         }
         
         /// <summary>
@@ -32,8 +31,7 @@ namespace Fentadex.Services.Users
                 CultureInfo.InvariantCulture,
                 "/api/users/profile?userId={0}",
                 userId);
-            var response = await ApiBase.GetResponseAsync<MinimumUserInfo>(url);
-            return response;
+            return await ApiBase.GetResponseAsync<MinimumUserInfo>(url);
         }
 
         /// <summary>

@@ -22,8 +22,7 @@ namespace Fentadex.Services.Users
 
 		public static Task<MinimumUserInfo> GetCurrentUser()
 		{
-			var task = UsersApi.ProfileAsync(null);
-			return task;
+			return UsersApi.ProfileAsync(null);
 		}
 
 		public static async Task<MinimumUserInfo> GetFromMapAsync (string id, bool syncIfMissing = false)
@@ -47,12 +46,12 @@ namespace Fentadex.Services.Users
 		{
 			// The stored timestamp is passed so the server returns only users changed since the
 			// previous sync; on first run this deserializes to the default value.
-			var lastUserSyncTime = SettingsStore.DeserializeFromSettings<DateTimeOffset> ("Fentadex.LastUserSyncTimestamp");
+			var lastUserSyncTime = SettingsStore.DeserializeFromSettings<DateTimeOffset> (SettingsStoreKeys.LastUserSyncTimestamp);
 			var users = await UsersApi.AllUsersAsync (lastUserSyncTime);
 			await UpdateCachedUsers (users);
 			// Stamped after the cache update succeeds, so a failed download or write leaves the
 			// old timestamp and the same range is fetched again next time.
-			SettingsStore.SerializeToSettings ("Fentadex.LastUserSyncTimestamp", DateTimeOffset.UtcNow);
+			SettingsStore.SerializeToSettings (SettingsStoreKeys.LastUserSyncTimestamp, DateTimeOffset.UtcNow);
 		}
 
 		public async static Task UpdateCachedUsers (IEnumerable<MinimumUserInfo> users)
