@@ -16,19 +16,18 @@ namespace Fentadex.Controls
 
         private static void OnItemTemplateChanged(BindableObject bindable, object oldvalue, object newvalue)
         {
-            var c = (ContentPresenter)bindable;
-            var tpl = c.ItemTemplate;
-            if (tpl != null)
+            var presenter = (ContentPresenter)bindable;
+            var template = presenter.ItemTemplate;
+            if (template != null)
             {
                 // The template's root must be a View, or this cast throws. Every template change
                 // builds a fresh instance that replaces the previous content.
-                var v = (View)tpl.CreateContent();
-                c.Content = v;
+                presenter.Content = (View)template.CreateContent();
             } 
             else
             {
                 // A null template leaves the presenter empty.
-                c.Content = null;
+                presenter.Content = null;
             }
         }
         public DataTemplate ItemTemplate

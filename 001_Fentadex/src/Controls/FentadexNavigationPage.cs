@@ -12,8 +12,8 @@ namespace Fentadex.Controls
         {
             // Bar colors are applied only by this constructor. The parameterless constructor keeps
             // the NavigationPage defaults.
-            BarBackgroundColor = Color.FromHex("#383838");
-            BarTextColor = Color.FromHex("#EDF065");
+            BarBackgroundColor = Views.Colors.Color_383838;
+            BarTextColor = Views.Colors.Color_EDF065;
         }
 
     }

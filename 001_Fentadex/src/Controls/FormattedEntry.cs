@@ -112,11 +112,11 @@ namespace Fentadex.Controls
             return s;
         }
 
-        private static string ApplyFormat(string format, string formattedDigits)
+        private static string ApplyFormat(string format, string digits)
         {
-            if (format == null || formattedDigits == null)
+            if (format == null || digits == null)
             {
-                return formattedDigits;
+                return digits;
             }
 
             var sb = new StringBuilder();
@@ -124,14 +124,13 @@ namespace Fentadex.Controls
             // Stops at whichever runs out first, so extra digits beyond the format's '#' count are
             // dropped and literals after the last digit are not added. E.g. format "(###) ###"
             // with "1234" gives "(123) 4".
-            for (int i = 0, j = 0; j < format.Length && i < formattedDigits.Length; j++)
+            for (int i = 0, j = 0; j < format.Length && i < digits.Length; j++)
             {
                 char formatSymbol = format[j];
 
                 if (RequiresSubstitute(formatSymbol))
                 {
-                    char insert = formattedDigits[i++];
-                    sb.Append(insert);
+                    sb.Append(digits[i++]);
                 }
                 else
                 {

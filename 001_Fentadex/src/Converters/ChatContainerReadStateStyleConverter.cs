@@ -29,7 +29,7 @@ namespace Fentadex.Converters
         unreadStyle.Setters.Add(new Setter
         {
           Property = VisualElement.BackgroundColorProperty,
-          Value = Color.FromHex("#EDF065")
+          Value = Views.Colors.Color_EDF065
         });
 
         return unreadStyle;
@@ -40,7 +40,7 @@ namespace Fentadex.Converters
       readStyle.Setters.Add(new Setter
       {
         Property = VisualElement.BackgroundColorProperty,
-        Value = Color.FromHex("#FAFAFA")
+        Value = Views.Colors.Color_FAFAFA
       });
 
       return readStyle;

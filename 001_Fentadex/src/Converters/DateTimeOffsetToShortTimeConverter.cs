@@ -16,11 +16,10 @@ namespace Fentadex.Converters
     public object Convert(object value, Type targetType, object parameter, CultureInfo culture)
     {
       // The value must be a boxed DateTimeOffset; null or a DateTime fails the cast.
-      DateTimeOffset v = (DateTimeOffset) value;
-      v = v.ToLocalTime();
+      var localTime = ((DateTimeOffset) value).ToLocalTime();
       // Converts to device local time, then applies the culture's short time pattern, dropping the
       // date.
-      return String.Format(culture, "{0:t}", v);
+      return String.Format(culture, "{0:t}", localTime);
     }
 
     public object ConvertBack(object value, Type targetType, object parameter, CultureInfo culture)

@@ -14,10 +14,9 @@ namespace Fentadex.Converters
         public object Convert(object value, Type targetType, object parameter, CultureInfo culture)
         {
             // Direct cast, so the bound value must be a BindableNewsPost.
-            var item = (BindableNewsPost)value;
+            var post = (BindableNewsPost)value;
             // The current user is read on every conversion.
-            var hasLiked = item.Post.Likes.HasUserLiked(Fentadex.Services.Application.FentadexApp.CurrentUserProvider.CurrentUser.Id);
-            return hasLiked;
+            return post.Post.Likes.HasUserLiked(Fentadex.Services.Application.FentadexApp.CurrentUserProvider.CurrentUser.Id);
         }
 
         /// <summary>

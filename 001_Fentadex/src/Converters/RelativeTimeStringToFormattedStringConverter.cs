@@ -29,7 +29,7 @@ namespace Fentadex.Converters
             }
 
             // Only staff (User) posts name their author.
-            var publisher = ((int)postData.Post.PostType == (int)Model.News.PostType.User) ? postData.Post.PublishingUser.FullName : "an Admin";
+            var publisher = (postData.Post.PostType == Model.News.PostType.User) ? postData.Post.PublishingUser.FullName : "an Admin";
             var publishDate = postData.Post.PublishedOn.ToRelativeTime() + " by " + publisher;
             var formattedString = new xForms.FormattedString();
 

@@ -66,11 +66,11 @@ namespace Fentadex.ViewModels {
       try {
         await FentadexApp.StartUpOnceAsync();
         await AmbientChatModel.InitializeOnceAsync();
-      } catch (Exception x) {
+      } catch (Exception ex) {
         // Complete the task before handling the error; otherwise anything awaiting InitializeTask
         // would wait forever.
         tcs.SetResult(default(int));
-        Exceptions.Handle(x);
+        Exceptions.Handle(ex);
         return;
       }
 
@@ -99,9 +99,9 @@ namespace Fentadex.ViewModels {
           // The loading indicator is hidden here only on failure; on success it stays up through
           // navigation.
           await AmbientChatModel.MarkLastMessageAsRead(context);
-        } catch (Exception x) {
+        } catch (Exception ex) {
           UserDialogs.Instance.HideLoading();
-          Exceptions.Handle(x);
+          Exceptions.Handle(ex);
           return;
         }
       }
@@ -116,8 +116,8 @@ namespace Fentadex.ViewModels {
     private async Task ExecuteDeleteChatContainer(BindableChatContainer context) {
       try {
         await AmbientChatModel.DeleteChatContainer(context);
-      } catch (Exception x) {
-        Exceptions.Handle(x);
+      } catch (Exception ex) {
+        Exceptions.Handle(ex);
       }
     }
   }

@@ -331,14 +331,12 @@ namespace Fentadex.ViewModels
 
             // The stream stays open until the post is created; with no photo it is null and only
             // text is posted.
-            using (var postMediaBytes = this.Photo != null ? this.Photo.GetStream() : null)
+            using (var photoStream = this.Photo != null ? this.Photo.GetStream() : null)
             {
                 UserImage image = null;
 
-                if (postMediaBytes != null)
+                if (photoStream != null)
                 {
-                    var totalBytes = postMediaBytes.Length;
-
                     using (var progressDialog = UserDialogs.Instance.Progress("Uploading photo...", null, null, true, MaskType.Black))
                     {
                         progressDialog.Show();
@@ -355,7 +353,7 @@ namespace Fentadex.ViewModels
 
                         try
                         {
-                            image = await Services.UserImages.UserImagesApi.PostAsync(postMediaBytes, Guid.NewGuid().ToString("N") + ".jpg", progress);
+                            image = await Services.UserImages.UserImagesApi.PostAsync(photoStream, Guid.NewGuid().ToString("N") + ".jpg", progress);
                         }
                         finally
                         {
@@ -370,9 +368,9 @@ namespace Fentadex.ViewModels
 
                 try
                 {
-                    using (var userDialogsContext = UserDialogs.Instance.Loading("Please Wait...", null, null, true, MaskType.Black))
+                    using (var loadingDialog = UserDialogs.Instance.Loading("Please Wait...", null, null, true, MaskType.Black))
                     {
-                        userDialogsContext.Show();
+                        loadingDialog.Show();
 
                         await AmbientNewsFeedModel.AddNewsPostAsync(post.ContentWithMarkup, image?.FileName);
 

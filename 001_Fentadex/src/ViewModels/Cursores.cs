@@ -67,9 +67,7 @@ namespace Fentadex.ViewModels
 
       // Cuts the prefix from the left and the suffix from the right and splices the replacement
       // between them.
-      var target = Cursores.Slice(left, 0, left.Length - token.Prefix.Length) + replacement + Cursores.Slice(right, token.Suffix.Length);
-
-      return target;
+      return Cursores.Slice(left, 0, left.Length - token.Prefix.Length) + replacement + Cursores.Slice(right, token.Suffix.Length);
     }
 
     /// <summary>

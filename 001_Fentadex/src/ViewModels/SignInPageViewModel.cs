@@ -137,11 +137,9 @@ namespace Fentadex.ViewModels
         /// </summary>
         protected override bool SetProperty<T>(ref T storage, T value, string propertyName = null)
         {
-            var hasChanged = base.SetProperty(ref storage, value, propertyName);
-
             // RaiseCanExecuteChanged is only raised when the value differs, so re-typing the same
             // text causes no extra enablement checks.
-            if (hasChanged)
+            if (base.SetProperty(ref storage, value, propertyName))
             {
                 this.signInCommand.RaiseCanExecuteChanged();
 

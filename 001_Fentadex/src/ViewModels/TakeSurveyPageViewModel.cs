@@ -86,7 +86,7 @@ namespace Fentadex.ViewModels
 		{
 			// The parameter must carry a BindableSurvey under "Context"; a missing key or other
 			// type throws here.
-			Model = (BindableSurvey) ((System.Collections.Generic.Dictionary<string, object>)parameters)["Context"];
+			Model = (BindableSurvey) parameters["Context"];
 
 			AttachOrDetachEventHandlers(true);
 

@@ -20,7 +20,7 @@ namespace Fentadex.ViewModels
         private readonly DelegateCommand verifySmsCodeCommand;
         private readonly DelegateCommand goBackCommand;
         private readonly INavigationService navigationService;
-        private bool showPhoneNumber;
+        private bool showUserName;
         private string userName;
         private string code;
 
@@ -49,13 +49,12 @@ namespace Fentadex.ViewModels
         }
 
         /// <summary>
-        /// Bound to showPhoneNumber: true means no user name came with navigation, so the page must
-        /// collect it.
+        /// True means no user name came with navigation, so the page must collect it.
         /// </summary>
         public bool ShowUserName
         {
-            get { return showPhoneNumber; }
-            set { SetProperty(ref showPhoneNumber, value); }
+            get { return showUserName; }
+            set { SetProperty(ref showUserName, value); }
         }
 
         public string UserName
