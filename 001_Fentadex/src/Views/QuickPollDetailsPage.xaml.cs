@@ -18,7 +18,7 @@ namespace Fentadex.Views
         public QuickPollDetailsPage() 
         {
             InitializeComponent();
-            ChoicesRepeaterView.ItemTemplate = new DataTemplate(new gj().LoadDataTemplate);
+            ChoicesRepeaterView.ItemTemplate = new DataTemplate(new ChoiceRowTemplate().LoadDataTemplate);
 
             var toggleLikeTapGestureRecognizer = new TapGestureRecognizer();
             toggleLikeTapGestureRecognizer.SetBinding<QuickPollDetailsPageViewModel>(TapGestureRecognizer.CommandProperty, x => x.ToggleLikeCommand);
