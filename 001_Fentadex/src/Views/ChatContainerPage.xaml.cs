@@ -16,7 +16,7 @@ namespace Fentadex.Views
         /// <summary>
         /// Holds the bar's visibility only while the editor has focus.
         /// </summary>
-        bool cachedParticpantsVisibility;
+        bool cachedParticipantsVisibility;
 
         public ChatContainerPage ()
 		{
@@ -54,11 +54,11 @@ namespace Fentadex.Views
         {
             // Stored before hiding so Unfocused restores the trigger-driven value (visible only
             // for InterUser chats) rather than forcing the bar visible.
-            this.cachedParticpantsVisibility = this.ParticpantsScrollView.IsVisible;
+            this.cachedParticipantsVisibility = this.ParticipantsScrollView.IsVisible;
 
             // Hiding the bar frees vertical space in the top Auto row while the keyboard takes the
             // lower part of the screen.
-            this.ParticpantsScrollView.IsVisible = false;
+            this.ParticipantsScrollView.IsVisible = false;
         }
         /// <summary>
         /// Restores the visibility of the participants bar (the complement to the <see cref="NewMessageEditor_Focused(object, System.EventArgs)"/>
@@ -68,7 +68,7 @@ namespace Fentadex.Views
         {
             // Relies on Focused having run first; if Unfocused comes without it, the cached
             // default of false hides the bar.
-            this.ParticpantsScrollView.IsVisible = this.cachedParticpantsVisibility;
+            this.ParticipantsScrollView.IsVisible = this.cachedParticipantsVisibility;
 
             await this.NotifyDataLoadedAsync();
         }

@@ -33,14 +33,12 @@ namespace Fentadex.Views
 			// The page calls OnNavigatedTo itself and awaits any "InitializeTask" the view model
 			// places in these parameters, so IsEmpty reflects the loaded data before the first
 			// UpdateContent.
-			var param = new NavigationParameters();
-			viewModel.OnNavigatedTo(param);
+			var parameters = new NavigationParameters();
+			viewModel.OnNavigatedTo(parameters);
 
-			object resultObj;
-			if (param.TryGetValue("InitializeTask", out resultObj))
+			if (parameters.TryGetValue("InitializeTask", out object initializeTask))
 			{
-				var result = (Task)resultObj;
-				await result;
+				await (Task)initializeTask;
 			}
 
 			UpdateContent();

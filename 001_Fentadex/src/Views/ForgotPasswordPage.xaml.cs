@@ -35,17 +35,17 @@ namespace Fentadex.Views
 
 			var vm = BindingContext as ForgotPasswordPageViewModel;
 			if (vm != null) {
-				vm.SendCommand.CanExecuteChanged += OnNextCommandCanExecuteChanged;
+				vm.SendCommand.CanExecuteChanged += OnSendCommandCanExecuteChanged;
 				// Colour the button now, since CanExecuteChanged only fires on later changes.
 				SetButtonLabelStyle (vm.SendCommand);
 			}
 		}
 
-		void OnNextCommandCanExecuteChanged (object sender, System.EventArgs e)
+		void OnSendCommandCanExecuteChanged (object sender, System.EventArgs e)
 		{
 			// Only SendCommand is subscribed, so the sender is always a DelegateCommand.
-			var vm = (DelegateCommand)sender;
-			SetButtonLabelStyle (vm);
+			var command = (DelegateCommand)sender;
+			SetButtonLabelStyle (command);
 		}
 
 		private void SetButtonLabelStyle (DelegateCommand command)

@@ -65,7 +65,7 @@ namespace Fentadex.Views
 
         void SetupAvatarLayout(Grid parent)
         {
-            var grid = new StackLayout
+            var avatarLayout = new StackLayout
             {
                 Padding = new Thickness(0, 4, 0, 0),
                 Children =
@@ -81,7 +81,7 @@ namespace Fentadex.Views
                 }
             };
 
-            parent.Children.Add(grid, 0, 0);
+            parent.Children.Add(avatarLayout, 0, 0);
         }
 
         void SetupMessageLayout(Grid parent)

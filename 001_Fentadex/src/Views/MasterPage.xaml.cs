@@ -85,9 +85,7 @@ namespace Fentadex.Views
                     NotifyNavigatedFrom(page);
                 }
 
-                var page1 = navigationPage.CurrentPage;
-
-                NotifyNavigatedFrom(page1);
+                NotifyNavigatedFrom(navigationPage.CurrentPage);
             }
         }
 

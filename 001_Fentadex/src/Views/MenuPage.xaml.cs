@@ -93,9 +93,7 @@ namespace Fentadex.Views
 
             // The arguments are iOS, Android, then Windows Phone, so other platforms get null. The
             // inactive names must match the icon set in the XAML.
-            string icon = total > 0 ? Device.OnPlatform("hamburger_active.png", "slideout_active.png", null) : Device.OnPlatform("hamburger.png", "slideout.png", null);
-
-            this.Icon = icon;
+            this.Icon = total > 0 ? Device.OnPlatform("hamburger_active.png", "slideout_active.png", null) : Device.OnPlatform("hamburger.png", "slideout.png", null);
         }
 
         private void ExecuteUserPhotoTapped()

@@ -56,7 +56,7 @@ namespace Fentadex.Views
 			// A null layout is rejected here, before any controls are created.
 			if (layout == null) throw new ArgumentNullException("layout");
 
-			var badge = new Controls.Badge((25), 20, 12, 4)
+			var badge = new Controls.Badge(25, 20, 12, 4)
 			{
 				BoxColor = Color.FromHex("#23c6c8"),
 				Text = "SCHEDULED",
@@ -193,12 +193,12 @@ namespace Fentadex.Views
 
 		void OnCommentTapped ()
 		{
-			var model = BindingContext as NewsSummaryViewModel;
-			if (model != null)
+			var viewModel = BindingContext as NewsSummaryViewModel;
+			if (viewModel != null)
 			{
 				// The view model itself is passed as the command parameter. A tap with no
 				// NewsSummaryViewModel context does nothing.
-				model.CommentCommand.Execute (model);
+				viewModel.CommentCommand.Execute (viewModel);
 			}
 		}
 

@@ -25,23 +25,23 @@ namespace Fentadex.Views
         {
             // Items other than NewsSummaryViewModel, and unknown post types, get no template
             // (null).
-            var vm = item as NewsSummaryViewModel;
+            var viewModel = item as NewsSummaryViewModel;
 
-            if (vm != null)
+            if (viewModel != null)
             {
-                var model = vm.Model.Post;
+                var post = viewModel.Model.Post;
 
-                if (model.PostType == PostType.NewsFlash)
+                if (post.PostType == PostType.NewsFlash)
                 {
                     return NewsFlash;
                 }
 
-                if (model.PostType == PostType.User)
+                if (post.PostType == PostType.User)
                 {
                     return UserGenerated;
                 }
 
-                if (model.PostType == PostType.QuickPoll)
+                if (post.PostType == PostType.QuickPoll)
                 {
                     return QuickPoll;
                 }

@@ -98,7 +98,7 @@ namespace Fentadex.Views
 
         void SetupAvatarLayout(Grid parent)
         {
-            var grid = new StackLayout
+            var avatarLayout = new StackLayout
             {
                 Padding = new Thickness(0, 4, 0, 0),
                 Children =
@@ -114,7 +114,7 @@ namespace Fentadex.Views
                 }
             };
 
-            parent.Children.Add(grid, 1, 0);
+            parent.Children.Add(avatarLayout, 1, 0);
         }
     }
 }

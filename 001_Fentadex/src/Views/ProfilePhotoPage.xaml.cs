@@ -23,7 +23,7 @@ namespace Fentadex.Views
         public ProfilePhotoPage()
         {
             InitializeComponent();
-            Disappearing += CropPage_Disappearing;
+            Disappearing += ProfilePhotoPage_Disappearing;
         }
 
         bool CanModifyPhoto
@@ -82,12 +82,12 @@ namespace Fentadex.Views
             }
         }
 
-        void CropPage_Disappearing(object sender, EventArgs e)
+        void ProfilePhotoPage_Disappearing(object sender, EventArgs e)
         {
             // Clears the image on leaving so the photo is not held; the handler removes itself, so
             // this runs only once per page instance.
             Image.Source = null;
-            Disappearing -= CropPage_Disappearing;
+            Disappearing -= ProfilePhotoPage_Disappearing;
         }
     }
 }

@@ -35,14 +35,14 @@ namespace Fentadex.Views
             var vm = BindingContext as VerifySmsCodePageViewModel;
             if (vm != null)
             {
-                vm.VerifySmsCodeCommand.CanExecuteChanged += OnNextCommandCanExecuteChanged;
+                vm.VerifySmsCodeCommand.CanExecuteChanged += OnVerifySmsCodeCommandCanExecuteChanged;
                 // CanExecuteChanged fires only when the state changes, so the colours are set once
                 // here to match the command's current state.
                 SetButtonLabelStyle (vm.VerifySmsCodeCommand);
             }
         }
 
-        private void OnNextCommandCanExecuteChanged (object sender, EventArgs e)
+        private void OnVerifySmsCodeCommandCanExecuteChanged (object sender, EventArgs e)
         {
             // The sender is the command that raised the event, which is the view model's
             // DelegateCommand subscribed above.

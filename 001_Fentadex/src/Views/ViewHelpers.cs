@@ -41,11 +41,11 @@ namespace Fentadex.Views
 			{
 				// Months are 30-day blocks, so a 359-day gap shows "11 mnths" and 360 days
 				// switches to years.
-				var months = Convert.ToInt32 (Math.Floor ((double)difference.Days / 30.0));
+				var months = Convert.ToInt32 (Math.Floor (difference.Days / 30.0));
 				return months <= 1 ? "1 mnth" : months + " mnths";
 			}
 			// From 360 to 729 days this floors to 0 or 1, both shown as one year.
-			var years = Convert.ToInt32 (Math.Floor ((double)difference.Days / 365.0));
+			var years = Convert.ToInt32 (Math.Floor (difference.Days / 365.0));
 			return years <= 1 ? "1 yr" : years + " yrs";
 		}
 
@@ -71,10 +71,10 @@ namespace Fentadex.Views
 				return difference.Days <= 1 ? "One day ago" : difference.Days + " days ago";
 			if (totalSeconds < 31104000)               // Under 360d
 			{
-				var months = Convert.ToInt32 (Math.Floor ((double)difference.Days / 30.0));
+				var months = Convert.ToInt32 (Math.Floor (difference.Days / 30.0));
 				return months <= 1 ? "One month ago" : months + " months ago";
 			}
-			var years = Convert.ToInt32 (Math.Floor ((double)difference.Days / 365.0));
+			var years = Convert.ToInt32 (Math.Floor (difference.Days / 365.0));
 			return years <= 1 ? "One year ago" : years + " years ago";
 		}
 

@@ -24,10 +24,10 @@ namespace Fentadex.Views
         private void ListView_ItemSelected(object sender, EventArgs e)
         {
             // Throws InvalidCastException if this handler is attached to anything but a ListView.
-            var ListView = ((ListView)sender);
+            var listView = (ListView)sender;
             // Clearing the selection removes the row highlight and lets the same row be tapped
             // again; the resulting null-selection event just sets null again.
-            ListView.SelectedItem = null;
+            listView.SelectedItem = null;
         }
     }
 }
