@@ -77,15 +77,13 @@ namespace Fentadex.Views
 
             if (navigationPage != null)
             {
-                // The current page is the last of the stack; it is notified once, below.
-                pageTree = navigationPage.Navigation.ModalStack.Concat(navigationPage.Navigation.NavigationStack).Where(p => p != navigationPage.CurrentPage);
+                // The current page is the last of the stack, so it is notified last, and once.
+                pageTree = navigationPage.Navigation.ModalStack.Concat(navigationPage.Navigation.NavigationStack);
 
                 foreach (var page in pageTree)
                 {
                     NotifyNavigatedFrom(page);
                 }
-
-                NotifyNavigatedFrom(navigationPage.CurrentPage);
             }
         }
 
